@@ -1,0 +1,12 @@
+namespace RXEngine
+{
+	/// <summary>
+	/// The three principal axes of space.
+	/// </summary>
+	public enum RXAxis
+	{
+		XAxis,
+		YAxis,
+		ZAxis
+	}
+}
