@@ -345,6 +345,8 @@ namespace RXEngine
 			{
                 RXMatrix m = (RXMatrix)value;
 				mEffect.SetValue(mWorldViewProjection, DXMath.ToDXMatrix(m));
+
+				return ;
 			}
 			if(param=="OldWorldViewProjection")
 			{

@@ -3,6 +3,69 @@ using Microsoft.DirectX.Direct3D;
 namespace RXEngine
 {
     /// <summary>
+    /// Vertex position stored as three floats, laid out as one Float3.
+    /// </summary>
+    public struct RXPosition
+    {
+        private float x;
+        private float y;
+        private float z;
+
+        public RXPosition(float x, float y, float z)
+        {
+            this.x = x; this.y = y; this.z = z;
+        }
+
+        public void Set(RXVector3 vec)
+        {
+            this.x = vec.X;
+            this.y = vec.Y;
+            this.z = vec.Z;
+        }
+
+        static public RXVertexDescription GetVertexDescription()
+        {
+            RXVertexDescription ret = new RXVertexDescription();
+            ret.PushComponent(new RXVertexComponentDesc("3D Position", RXDeclarationType.Float3, RXDeclarationUsage.Position));
+            return ret;
+        }
+    }
+
+    /// <summary>
+    /// Up to three skinning weights per vertex, laid out as one Float3.
+    /// </summary>
+    public struct RXSkinWeight
+    {
+        private float x;
+        private float y;
+        private float z;
+
+        static public RXVertexDescription GetVertexDescription()
+        {
+            RXVertexDescription ret = new RXVertexDescription();
+            ret.PushComponent(new RXVertexComponentDesc("Skin Weight", RXDeclarationType.Float3, RXDeclarationUsage.BlendWeight));
+            return ret;
+        }
+    }
+
+    /// <summary>
+    /// Up to three bone indices per vertex, stored as floats and laid out as one Float3.
+    /// </summary>
+    public struct RXSkinIndex
+    {
+        private float x;
+        private float y;
+        private float z;
+
+        static public RXVertexDescription GetVertexDescription()
+        {
+            RXVertexDescription ret = new RXVertexDescription();
+            ret.PushComponent(new RXVertexComponentDesc("Skin Index", RXDeclarationType.Float3, RXDeclarationUsage.BlendIndices));
+            return ret;
+        }
+    }
+
+    /// <summary>
     /// Vertex normal stored as three floats; the field order must match the Float3 layout.
     /// </summary>
     public struct RXNormal
