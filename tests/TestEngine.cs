@@ -1,0 +1,76 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using RXEngine;
+using Xunit;
+
+/// <summary>
+/// Starts the engine as the programs do: an RXCore on a window, with InitializeGraphics run on
+/// the stand-in device.
+/// </summary>
+public static class TestEngine
+{
+    /// <summary>
+    /// The folder that holds Games.sln.
+    /// </summary>
+    public static string Root
+    {
+        get
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Games.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+    }
+
+    public static string Data(string name)
+    {
+        return Path.Combine(Root, "tests", "data", name);
+    }
+
+    /// <summary>
+    /// Makes a new empty working folder and enters it, after copying into it the named files and
+    /// folders of the given folder. Each RXCore opens RX.log in the working folder and keeps it
+    /// open, so every core needs a folder of its own.
+    /// </summary>
+    public static void EnterNewFolder(string from, params string[] names)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "rxtests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (string name in names)
+            Copy(Path.Combine(from, name), Path.Combine(dir, name));
+        Environment.CurrentDirectory = dir;
+    }
+
+    private static void Copy(string from, string to)
+    {
+        if (File.Exists(from))
+        {
+            File.Copy(from, to);
+            return;
+        }
+        Directory.CreateDirectory(to);
+        foreach (string entry in Directory.GetFileSystemEntries(from))
+            Copy(entry, Path.Combine(to, Path.GetFileName(entry)));
+    }
+
+    public static RXCore Start(Form window)
+    {
+        RXCore core = new RXCore(window, window, false, window.ClientSize.Width, window.ClientSize.Height, false, false, false);
+        Assert.True(core.InitializeGraphics());
+        return core;
+    }
+
+    /// <summary>
+    /// Starts the engine on a new 640x480 window in a new empty working folder.
+    /// </summary>
+    public static RXCore Start()
+    {
+        EnterNewFolder(Root);
+        Form window = new Form();
+        window.ClientSize = new Size(640, 480);
+        return Start(window);
+    }
+}
