@@ -55,8 +55,8 @@ namespace RXEngine
         {
             // Adding a float to a vector gives the corners of the cube around the current sphere,
             // so an empty list keeps the old extent.
-            RXVector3 maxPos = Center + Radius;
-            RXVector3 minPos = Center - Radius;
+            RXVector3 maxPos = Center + Offset + Radius;
+            RXVector3 minPos = Center + Offset - Radius;
             RXVector3 currentVertex;
             foreach (RXVector3 vertex in points)
             {
@@ -94,8 +94,8 @@ namespace RXEngine
         /// </summary>
         public void Add(RXVector3[] points, RXMatrix geoOffset)
         {
-            RXVector3 maxPos = Center + Radius;
-            RXVector3 minPos = Center - Radius;
+            RXVector3 maxPos = Center + Offset + Radius;
+            RXVector3 minPos = Center + Offset - Radius;
             RXVector3 currentVertex;
             foreach (RXVector3 vertex in points)
             {

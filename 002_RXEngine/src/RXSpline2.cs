@@ -21,7 +21,7 @@ namespace RXEngine
             if(splinePoints.Count > 2 && t != 0)
             {
                 mPoints = splinePoints;
-                RXVector2 first = mPoints[0] + (mPoints[1] - mPoints[0]);
+                RXVector2 first = mPoints[0] + (mPoints[0] - mPoints[1]);
                 // Extra point past the end, e.g. ends (1,0),(2,0) give (3,0).
                 RXVector2 last = mPoints[mPoints.Count-1] + (mPoints[mPoints.Count-1] - mPoints[mPoints.Count-2]);
                 // These change the caller's list, which gains two points, so original point k
@@ -63,15 +63,14 @@ namespace RXEngine
         }
 
         /// <summary>
-        /// u must lie above the first key and at most the last. Otherwise i ends at -1 or the scan
-        /// runs past the list.
+        /// u should lie between the first and last key; above the last the scan runs past the list.
         /// </summary>
         public RXVector2 GetPointAt(float u)
         {
             if(!mLinear){
                 int i = 0;
                 while (mPercent[i] < u) i++;
-                i--;
+                if (i > 0) i--;
                 // Local parameter within the segment: keys {0, 0.5, 1} and u = 0.75 give i = 1,
                 // scaledU = 0.5.
                 float scaledU = (u - mPercent[i]) / (mPercent[i + 1] - mPercent[i]);
@@ -84,7 +83,7 @@ namespace RXEngine
             {
                 int i = 0;
                 while (mPercent[i] < u) i++;
-                i--;
+                if (i > 0) i--;
                 u = (u - mPercent[i]) / (mPercent[i + 1] - mPercent[i]);
                 // Straight blend between the two points that bound u.
                 return (u * mPoints[i + 1] + (1 - u) * mPoints[i]);

@@ -1,0 +1,96 @@
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
+using Microsoft.DirectX.DirectInput;
+using RXEngine;
+using Xunit;
+
+namespace Tests.Engine
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void InitializeGraphicsMakesTheDevicesAndUpdateRunsTheQueue()
+        {
+            RXCore core = TestEngine.Start();
+            Form window = (Form)RXCore.Input.Parent;
+
+            Assert.Equal(640, RXCore.BackbufferWidth);
+            Assert.Equal(480, RXCore.BackbufferHeight);
+            Assert.Equal(Compare.LessEqual, RXCore.RXDevice.RenderState.ZBufferFunction);
+            Assert.NotNull(RXCore.FontRenderer);
+            Assert.NotNull(RXCore.SoundDevice);
+            Assert.NotNull(RXCore.MP3Player);
+            // The camera's aspect comes from the back buffer: (1 / tan 45°) / (640 / 480).
+            Assert.Equal(0.75, RXCore.Camera.Projection.M11, 4);
+
+            // A key pressed on the window shows only once an update has run the queued RXUpdate.
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(window, new object[] { new KeyEventArgs(Keys.W) });
+            Assert.False(RXCore.Input.KeyPressed(Key.W));
+            Assert.Equal(0, RXCore.Timer.CurrentSeconds);
+            core.Update();
+            Assert.True(RXCore.Input.KeyPressed(Key.W));
+            double first = RXCore.Timer.CurrentSeconds;
+            Assert.True(first > 0);
+
+            // RXUpdate queued itself again, so the next update advances the timer once more.
+            core.Update();
+            Assert.True(RXCore.Timer.CurrentSeconds > first);
+
+            using (StreamReader log = new StreamReader(new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                Assert.Contains("DirectX Initialized", log.ReadToEnd());
+        }
+
+        [Fact]
+        public void QueueFiresOnePerUpdateInTimeOrderAndDropsThreadActions()
+        {
+            TestEngine.Start();
+            RXActionQueue queue = new RXActionQueue();
+            string fired = "";
+            RXAction.RXActionDelegate record = delegate(object p) { fired += (string)p; };
+
+            // The timer stands at 0, so every action at or before 0 is due.
+            queue.Add(new RXAction(record, "a", 0.0));
+            queue.Add(new RXAction(record, "late", 1000000.0));
+            queue.Add(new RXAction(record, "t", -2.0, true));
+            queue.Add(new RXAction(record, "b", -1.0));
+            queue.Add(new RXAction(record, "c", -1.0));
+
+            queue.Update();
+            Assert.Equal("", fired);
+            queue.Update();
+            Assert.Equal("b", fired);
+            queue.Update();
+            queue.Update();
+            queue.Update();
+            Assert.Equal("bca", fired);
+
+            queue.Clear();
+            queue.Add(new RXAction(record, "x"));
+            queue.Update();
+            Assert.Equal("bcax", fired);
+        }
+
+        [Fact]
+        public void TimerSumsTheElapsedSecondsUntilReset()
+        {
+            TestEngine.Start();
+            RXTimer timer = RXCore.Timer;
+            timer.Start();
+            Thread.Sleep(50);
+            timer.Update();
+            double elapsed = timer.ElapsedSeconds;
+            Assert.InRange(elapsed, 0.045, 1.0);
+            Thread.Sleep(20);
+            timer.Update();
+            Assert.InRange(timer.ElapsedSeconds, 0.015, 1.0);
+            Assert.Equal(elapsed + timer.ElapsedSeconds, timer.CurrentSeconds, 9);
+
+            timer.Reset();
+            Assert.Equal(0, timer.CurrentSeconds);
+        }
+    }
+}
