@@ -240,8 +240,6 @@ namespace RXEngine
             AddVertex(new RXVector3(p1.X, p2.Y, p2.Z));
             AddVertex(new RXVector3(p2.X, p1.Y, p1.Z));
             AddVertex(new RXVector3(p2.X, p2.Y, p1.Z));
-            AddVertex(new RXVector3(p1.X, p1.Y, p2.Z));
-            AddVertex(new RXVector3(p1.X, p1.Y, p2.Z));
             AddVertex(new RXVector3(p1.X, p2.Y, p1.Z));
             AddVertex(new RXVector3(p2.X, p2.Y, p1.Z));
             AddVertex(new RXVector3(p1.X, p2.Y, p1.Z));
