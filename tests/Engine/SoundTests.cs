@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Microsoft.DirectX.DirectSound;
+using RXEngine;
+using Xunit;
+
+public class SoundTests
+{
+    [DllImport("libc")]
+    private static extern int dup(int fd);
+
+    [DllImport("libc")]
+    private static extern int dup2(int fd, int fd2);
+
+    [DllImport("libc")]
+    private static extern int close(int fd);
+
+    /// <summary>
+    /// The MCI commands the action sends: the winmm stand-in writes each to standard error.
+    /// </summary>
+    private static string Mci(Action action)
+    {
+        int saved = dup(2);
+        using (FileStream file = new FileStream("mci.txt", FileMode.Create))
+        {
+            dup2((int)file.SafeFileHandle.DangerousGetHandle(), 2);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                dup2(saved, 2);
+                close(saved);
+            }
+        }
+        return File.ReadAllText("mci.txt");
+    }
+
+    [Fact]
+    public void Mp3PlaysStopsAndSetsALogVolume()
+    {
+        RXCore core = EngineProbe.StartWith();
+        File.WriteAllBytes("music.mp3", new byte[0]);
+        RXMp3 player = RXCore.MP3Player;
+
+        Assert.Contains("mci: open music.mp3 type MPEGVideo alias RXMP3\nmci: play RXMP3 from 0\n", Mci(() => player.Play("music.mp3")));
+        Assert.True(player.Stop());
+        Assert.False(player.Stop());
+        Assert.DoesNotContain("open", Mci(() => player.Play("missing.mp3")));
+        Assert.False(player.Stop());
+
+        Assert.Equal("mci: setaudio RXMP3 output volume to 346\n", Mci(() => player.SetVolume(0.5f)));
+        Assert.Equal("mci: setaudio RXMP3 output volume to 2302\n", Mci(() => player.SetVolume(1.0f)));
+        Assert.Equal("", Mci(() => player.SetVolume(0.5)));
+
+        // A fade sets the volume of its elapsed part on each update, and the end volume once.
+        string fade = Mci(() =>
+        {
+            RXCore.Timer.Start();
+            player.FadeIn(0.4f);
+            player.FadeOut(0.4f);
+            Thread.Sleep(100);
+            core.Update();
+            Thread.Sleep(400);
+            core.Update();
+            core.Update();
+            player.FadeOut(0.0f);
+            core.Update();
+        });
+        string[] volumes = fade.Replace("mci: setaudio RXMP3 output volume to ", "").Trim().Split('\n');
+        Assert.Equal(3, volumes.Length);
+        Assert.InRange(int.Parse(volumes[0]), 1, 345);
+        Assert.Equal(new string[] { "2302", "0" }, new string[] { volumes[1], volumes[2] });
+    }
+
+    [Fact]
+    public void SoundPlaysFromItsFileAtAVolumeBetweenSilenceAndFull()
+    {
+        EngineProbe.StartWith();
+        File.WriteAllBytes("shot.wav", new byte[0]);
+        RXSound sound = new RXSound("shot.wav");
+        SecondaryBuffer buffer = EngineProbe.Field<SecondaryBuffer>(sound, "mBuffer");
+        Assert.Equal(0, sound.Volume);
+        sound.Volume = -0.25f;
+        Assert.Equal(-2500, buffer.Volume);
+        Assert.Equal(-0.25f, sound.Volume);
+        Assert.Throws<ArgumentException>(() => sound.Volume = 0.5f);
+
+        sound.Play(null);
+        Assert.True(buffer.Playing);
+        sound.Stop(null);
+        Assert.False(buffer.Playing);
+        Assert.Throws<FileNotFoundException>(() => new RXSound("missing.wav"));
+    }
+}
