@@ -63,6 +63,7 @@ namespace Starhunt.BaseCode
                 // position.
                 actObject.Update();
                 quadtree.AddObject(actObject);
+                mObjects.Add(actObject);
                 actObject.Position = mPos;
                 actObject.Update();
             }

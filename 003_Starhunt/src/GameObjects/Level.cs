@@ -26,7 +26,7 @@ namespace Starhunt.GameObjects {
             mPlayer = new Player();
             // Every light and renderable object is registered in this tree. Update and Render read
             // them back from it.
-            mQuadTree = new RXQuadTree(5, 1500, RXAxis.Y, 300);
+            mQuadTree = new RXQuadTree(5, 1500, RXAxis.YAxis, 300);
 
         }
         public void Update() {
@@ -205,7 +205,7 @@ namespace Starhunt.GameObjects {
                 List<RXVector3> positions = new List<RXVector3>();
                 List<float> timesToGo1 = new List<float>();
                 foreach (XmlNode n in pointlist) {
-                    positions.Add(RXXML.ReadPosition(n));
+                    positions.Add(RXXML.Read3DPosition(n));
                     timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
                 }
                 RXSpline3 posSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
@@ -214,7 +214,7 @@ namespace Starhunt.GameObjects {
                 positions = new List<RXVector3>();
                 timesToGo1 = new List<float>();
                 foreach (XmlNode n in pointlist) {
-                    positions.Add(RXXML.ReadPosition(n));
+                    positions.Add(RXXML.Read3DPosition(n));
                     timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
                 }
                 RXSpline3 targeSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
@@ -223,7 +223,7 @@ namespace Starhunt.GameObjects {
                 positions = new List<RXVector3>();
                 timesToGo1 = new List<float>();
                 foreach (XmlNode n in pointlist) {
-                    positions.Add(RXXML.ReadPosition(n));
+                    positions.Add(RXXML.Read3DPosition(n));
                     timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
                 }
                 RXSpline3 upSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
@@ -270,7 +270,7 @@ namespace Starhunt.GameObjects {
             XmlNode lights = rNode.SelectSingleNode("Lights");
             XmlNodeList lightsList = lights.SelectNodes("Light");
             foreach (XmlNode node in lightsList) {
-                RXVector3 lightPos = RXXML.ReadPosition(node);
+                RXVector3 lightPos = RXXML.Read3DPosition(node);
                 Color lightColor = RXXML.ReadColor(node);
                 float Radius = RXXML.ReadFloat(node, "Radius");
                 float Ambient = RXXML.ReadFloat(node, "Ambient");
@@ -295,7 +295,7 @@ namespace Starhunt.GameObjects {
                         List<RXVector3> positions = new List<RXVector3>();
                         List<float> timesToGo = new List<float>();
                         foreach (XmlNode n in pointlist) {
-                            positions.Add(RXXML.ReadPosition(n));
+                            positions.Add(RXXML.Read3DPosition(n));
                             timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                         }
                         RXSpline3 posSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(litPath, "t"));
@@ -321,7 +321,7 @@ namespace Starhunt.GameObjects {
                             XmlAttributeCollection attrCol = n.Attributes;
                             switch (n.Name) {
                                 case "Pose":
-                                    objectpos = RXXML.ReadPosition(n);
+                                    objectpos = RXXML.Read3DPosition(n);
                                     objectrot = RXMatrix.FromYPR(RXXML.ReadRotation(n));
                                     break;
                                 case "ObjectParam":
@@ -334,7 +334,7 @@ namespace Starhunt.GameObjects {
                                     List<RXVector3> positions = new List<RXVector3>();
                                     List<float> timesToGo = new List<float>();
                                     foreach (XmlNode nn in pointlist) {
-                                        positions.Add(RXXML.ReadPosition(nn));
+                                        positions.Add(RXXML.Read3DPosition(nn));
                                         timesToGo.Add(RXXML.ReadFloat(nn, "Time"));
                                     }
                                     RXSpline3 posSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(n, "t"));
@@ -378,7 +378,7 @@ namespace Starhunt.GameObjects {
                         foreach (XmlNode n in node.ChildNodes) {
                             switch (n.Name) {
                                 case "Pose":
-                                    f.Position = RXXML.ReadPosition(n);
+                                    f.Position = RXXML.Read3DPosition(n);
                                     objectrot = RXMatrix.FromYPR(RXXML.ReadRotation(n));
                                     break;
                                 case "ObjectParam":
@@ -394,7 +394,7 @@ namespace Starhunt.GameObjects {
                                     List<RXVector3> positions = new List<RXVector3>();
                                     List<float> timesToGo = new List<float>();
                                     foreach (XmlNode nn in pointlist) {
-                                        positions.Add(RXXML.ReadPosition(nn));
+                                        positions.Add(RXXML.Read3DPosition(nn));
                                         timesToGo.Add(RXXML.ReadFloat(nn, "Time"));
                                     }
                                     RXSpline3 posSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(n, "t"));
