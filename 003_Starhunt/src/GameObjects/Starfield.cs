@@ -106,21 +106,21 @@ namespace Starhunt.GameObjects
 
             bool changed = false;
 
-            RXVector3 viewVector = mPlayer.LookAt;
+            RXVector3 viewVector = mPlayer.LookAt - mPlayer.Position;
             viewVector.Normalize();
 
             for (int i = 0; i < mParticles.Length; i++)
             {
-                // viewVector flips on every pass, so its sign alternates between stars unless the
-                // recycle branch flips it back.
+                // The distance is measured along the reversed view vector, which is then turned
+                // back.
                 viewVector.Invert();
                 float distance = (mParticles[i].Postion - mPlayer.Position) * viewVector;
+                viewVector.Invert();
 
                 // A star whose projection onto the reversed view vector exceeds mSize/2 (300) is
                 // recycled.
                 if (distance > mSize / 2)
                 {
-                    viewVector.Invert();
                     RXVector3 Vec1;
                     RXVector3 Vec2;
 
@@ -153,8 +153,8 @@ namespace Starhunt.GameObjects
                     Vec2 *= yFactor;
 
                     // New position: a random point up to ±300 along each in-plane vector, offset
-                    // 300 units along the view direction.
-                    RXVector3 NewPoint = Vec1 + Vec2 + (viewVector * (mSize / 2));
+                    // 300 units from the player along the view direction.
+                    RXVector3 NewPoint = mPlayer.Position + Vec1 + Vec2 + (viewVector * (mSize / 2));
                     mParticles[i].Postion = NewPoint;
                     changed = true;
 
