@@ -18,22 +18,15 @@ namespace NodeVis
         }
 
         /// <summary>
-        /// Plans the walk from the current centre to target: target's ancestors below the node
-        /// with no Parent (the centre), taken centre-first, then target. A target with no Parent is
-        /// the whole walk.
+        /// Plans the walk from the current centre to target along the layout tree: target, its
+        /// Parent, and so on up to the node with no Parent (the centre), taken centre-first.
         /// </summary>
         public void SetAnimation(Node target)
         {
             mWalk.Clear();
-            Node node = target;
-            while (node.Parent != null)
+            for (Node node = target; node != null; node = node.Parent)
             {
                 mWalk.Insert(0, node);
-                node = node.Parent;
-            }
-            if (mWalk.Count == 0)
-            {
-                mWalk.Add(target);
             }
             // The first node comes at once.
             mNextTime = 0;

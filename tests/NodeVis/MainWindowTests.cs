@@ -244,11 +244,15 @@ public class MainWindowTests : IDisposable
         Assert.Equal("", ClickAt(new Point(2, 2)));
         Assert.Equal(rings, nodes.Values.Select(n => n.RingIndex));
 
-        // Animated, the centre walks Node2, Node1, Node4, one node per animation time.
+        // Animated, the centre walks from Node5 through Node2 and Node1 to Node4, the centre at
+        // once, then one node per animation time.
         Option<CheckBox>("Animate transition").Checked = true;
         Assert.Equal("Node4", ClickAt(PixelOf(nodes["Node4"])));
         Assert.Equal(0, nodes["Node5"].RingIndex);
         Vis.Update();
+        Vis.Update();
+        Assert.Equal(0, nodes["Node5"].RingIndex);
+        Settle();
         Assert.Equal(0, nodes["Node2"].RingIndex);
         Vis.Update();
         Assert.NotEqual(0, nodes["Node1"].RingIndex);
@@ -261,6 +265,8 @@ public class MainWindowTests : IDisposable
         // The next walk starts at once, also right after the last one.
         Assert.Equal("Node7", ClickAt(PixelOf(nodes["Node7"])));
         Vis.Update();
+        Assert.Equal(0, nodes["Node4"].RingIndex);
+        Settle();
         Assert.Equal(0, nodes["Node7"].RingIndex);
     }
 
