@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using RXEngine;
 using Xunit;
@@ -54,6 +56,57 @@ public static class TestEngine
         Directory.CreateDirectory(to);
         foreach (string entry in Directory.GetFileSystemEntries(from))
             Copy(entry, Path.Combine(to, Path.GetFileName(entry)));
+    }
+
+    /// <summary>
+    /// RX.log of the working folder so far (the logger keeps it open).
+    /// </summary>
+    public static string Log()
+    {
+        using (StreamReader reader = new StreamReader(new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            return reader.ReadToEnd();
+    }
+
+    /// <summary>
+    /// Raises a key's KeyDown or KeyUp on the control, as the user's key would.
+    /// </summary>
+    public static void Key(Control control, Keys key, bool down)
+    {
+        typeof(Control).GetMethod(down ? "OnKeyDown" : "OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(control, new object[] { new KeyEventArgs(key) });
+    }
+
+    [DllImport("libc")]
+    private static extern int dup(int fd);
+
+    [DllImport("libc")]
+    private static extern int dup2(int fd, int fd2);
+
+    [DllImport("libc")]
+    private static extern int close(int fd);
+
+    /// <summary>
+    /// What the action writes to the process's standard error, where the winmm stand-in writes
+    /// each MCI command.
+    /// </summary>
+    public static string StandardError(Action action)
+    {
+        string output = Path.GetTempFileName();
+        int saved = dup(2);
+        using (FileStream file = new FileStream(output, FileMode.Create))
+        {
+            dup2((int)file.SafeFileHandle.DangerousGetHandle(), 2);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                dup2(saved, 2);
+                close(saved);
+            }
+        }
+        return File.ReadAllText(output);
     }
 
     public static RXCore Start(Form window)

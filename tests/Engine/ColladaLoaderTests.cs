@@ -31,7 +31,7 @@ public class ColladaLoaderTests
         RXCore.TextureCache.Clear();
         RXMesh mesh = RXCore.MeshCache["cube.dae"];
         Assert.Same(mesh, RXCore.MeshCache["cube.dae"]);
-        Assert.Equal(1, EngineProbe.Log().Split(new string[] { "Loading :cube.dae" }, 0).Length - 1);
+        Assert.Equal(1, TestEngine.Log().Split(new string[] { "Loading :cube.dae" }, 0).Length - 1);
         Assert.Throws<FileNotFoundException>(() => RXCore.MeshCache["missing.dae"]);
 
         Assert.Equal("cube", mesh.Name);

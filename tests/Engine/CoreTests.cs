@@ -1,5 +1,3 @@
-using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
@@ -27,8 +25,7 @@ namespace Tests.Engine
             Assert.Equal(0.75, RXCore.Camera.Projection.M11, 4);
 
             // A key pressed on the window shows only once an update has run the queued RXUpdate.
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(window, new object[] { new KeyEventArgs(Keys.W) });
+            TestEngine.Key(window, Keys.W, true);
             Assert.False(RXCore.Input.KeyPressed(Key.W));
             Assert.Equal(0, RXCore.Timer.CurrentSeconds);
             core.Update();
@@ -40,8 +37,7 @@ namespace Tests.Engine
             core.Update();
             Assert.True(RXCore.Timer.CurrentSeconds > first);
 
-            using (StreamReader log = new StreamReader(new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                Assert.Contains("DirectX Initialized", log.ReadToEnd());
+            Assert.Contains("DirectX Initialized", TestEngine.Log());
         }
 
         [Fact]

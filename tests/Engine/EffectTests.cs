@@ -22,7 +22,7 @@ public class EffectTests
         // Object semantics are the ones SetEffect asks for: a short list names each missing one
         // and sets nothing, not even the world matrices.
         effect.SetEffect(new Dictionary<string, object> { { "Count", 3 } });
-        string log = EngineProbe.Log();
+        string log = TestEngine.Log();
         foreach (string name in new string[] { "DiffuseMap", "Color", "Direction", "Bone", "Glow", "Size" })
             Assert.Contains("Missing Parameter:" + name + "\n", log);
         Assert.DoesNotContain("Missing Parameter:Count", log);
@@ -82,11 +82,11 @@ public class EffectTests
         Assert.Equal(new Vector4(5, 6, 0, 1), Value(effect, "Direction"));
         Assert.Equal(DXMath.ToDXMatrix(bone), Value(effect, "World"));
         Assert.Equal(DXMath.ToDXMatrix(bone), Value(effect, "WorldViewProjection"));
-        Assert.DoesNotContain("Param set Error!", EngineProbe.Log());
+        Assert.DoesNotContain("Param set Error!", TestEngine.Log());
 
         effect.SetParam("Missing", 1.0f);
-        Assert.Contains("Param set Error!", EngineProbe.Log());
-        Assert.Contains("Missing\n", EngineProbe.Log());
+        Assert.Contains("Param set Error!", TestEngine.Log());
+        Assert.Contains("Missing\n", TestEngine.Log());
     }
 
     [Fact]
@@ -117,7 +117,7 @@ public class EffectTests
         Assert.Same(RXCore.TextureCache["cube.tga"], RXCore.TextureCache["cube.tga"]);
         RXEffectCache effects = new RXEffectCache();
         Assert.Same(effects["effect.fx"], effects["effect.fx"]);
-        string log = EngineProbe.Log();
+        string log = TestEngine.Log();
         Assert.Equal(1, log.Split(new string[] { "Loading :cube.tga" }, 0).Length - 1);
         Assert.Equal(1, log.Split(new string[] { "Loading :effect.fx" }, 0).Length - 1);
 

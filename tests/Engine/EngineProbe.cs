@@ -36,18 +36,6 @@ public static class EngineProbe
         return effect;
     }
 
-    /// <summary>
-    /// RX.log so far (the logger keeps it open).
-    /// </summary>
-    public static string Log()
-    {
-        using (FileStream stream = new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-        using (StreamReader reader = new StreamReader(stream))
-        {
-            return reader.ReadToEnd();
-        }
-    }
-
     public static T Field<T>(object owner, string name)
     {
         return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.DirectX.DirectSound;
 using RXEngine;
@@ -8,35 +7,12 @@ using Xunit;
 
 public class SoundTests
 {
-    [DllImport("libc")]
-    private static extern int dup(int fd);
-
-    [DllImport("libc")]
-    private static extern int dup2(int fd, int fd2);
-
-    [DllImport("libc")]
-    private static extern int close(int fd);
-
     /// <summary>
     /// The MCI commands the action sends: the winmm stand-in writes each to standard error.
     /// </summary>
     private static string Mci(Action action)
     {
-        int saved = dup(2);
-        using (FileStream file = new FileStream("mci.txt", FileMode.Create))
-        {
-            dup2((int)file.SafeFileHandle.DangerousGetHandle(), 2);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                dup2(saved, 2);
-                close(saved);
-            }
-        }
-        return File.ReadAllText("mci.txt");
+        return TestEngine.StandardError(action);
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using RXEngine;
 using Xunit;
 
@@ -24,8 +23,7 @@ namespace Tests.Engine
             log.Write("a ");
             log.WriteLine("b");
             // The logger keeps the file open and flushes every call, so it can be read now.
-            using (StreamReader reader = new StreamReader(new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                Assert.Equal("Logger Started" + Environment.NewLine + "a b" + Environment.NewLine, reader.ReadToEnd());
+            Assert.Equal("Logger Started" + Environment.NewLine + "a b" + Environment.NewLine, TestEngine.Log());
         }
     }
 }

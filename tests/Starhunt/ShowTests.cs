@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
 using RXEngine;
@@ -64,24 +63,10 @@ public class ShowTests
         }
     }
 
-    private static string Log()
-    {
-        using (StreamReader reader = new StreamReader(new FileStream("RX.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-        {
-            return reader.ReadToEnd();
-        }
-    }
-
     private static void AssertNear(RXVector3 expected, RXVector3 actual)
     {
         Assert.True((expected - actual).Length < 0.01f, expected.X + " " + expected.Y + " " + expected.Z
             + " != " + actual.X + " " + actual.Y + " " + actual.Z);
-    }
-
-    private static void Key(Form window, Keys key, bool down)
-    {
-        typeof(Control).GetMethod(down ? "OnKeyDown" : "OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(window, new object[] { new KeyEventArgs(key) });
     }
 
     [Fact]
@@ -99,7 +84,7 @@ public class ShowTests
 
         AppCode.GamestateManager.SwitchGamestate("Menu");
         Assert.Same(level, AppCode.GamestateManager.ActualGamestate);
-        Assert.Contains("Couldn't change Gamestate", Log());
+        Assert.Contains("Couldn't change Gamestate", TestEngine.Log());
     }
 
     [Fact]
@@ -175,7 +160,7 @@ public class ShowTests
         Assert.Equal(-1, player.Brightness, 3);
 
         player.SetCamPath("maps/demo.map");
-        Assert.Contains("CamPathSet Failed!", Log());
+        Assert.Contains("CamPathSet Failed!", TestEngine.Log());
         Clock(46, 0);
         Level.Update();
         AssertNear(new RXVector3(0, 35, 70), player.Position);
@@ -258,7 +243,7 @@ public class ShowTests
         // The models' shader got the shadow light's cube map, and no effect missed a value.
         Effect standard = (Effect)Field(RXCore.EffectCache["standard.fx"], "mEffect");
         Assert.Same(((List<RXShadowmapLight>)Field(Level, "mShadowmapLights"))[0].Shadowmap, standard.GetValue("ShadowTexture0"));
-        Assert.DoesNotContain("Error", Log());
+        Assert.DoesNotContain("Error", TestEngine.Log());
         Assert.Same(backBuffer, device.GetRenderTarget(0));
         Assert.True(device.RenderState.ZBufferWriteEnable);
         Assert.False(device.RenderState.AlphaBlendEnable);
@@ -298,29 +283,11 @@ public class ShowTests
         }
     }
 
-    [DllImport("libc")]
-    private static extern int dup(int fd);
-
-    [DllImport("libc")]
-    private static extern int dup2(int fd, int fd2);
-
-    [DllImport("libc")]
-    private static extern int open(string path, int flags, int mode);
-
-    [DllImport("libc")]
-    private static extern int close(int fd);
-
     [Fact]
     public void MusicPlaysFadesAndChangesAtItsTimes()
     {
         // The winmm stand-in writes each MCI command to the process's standard error.
-        string output = Path.GetTempFileName();
-        int stderr = dup(2);
-        // O_WRONLY | O_CREAT | O_TRUNC, mode 0644
-        int file = open(output, 0x241, 420);
-        dup2(file, 2);
-        close(file);
-        try
+        string output = TestEngine.StandardError(() =>
         {
             Start();
             foreach (double seconds in new[] { 30, 60, 61.5, 62.5, 64, 65, 80, 89, 90, 91 })
@@ -329,13 +296,8 @@ public class ShowTests
             }
             Clock(93, 0);
             Level.Update();
-        }
-        finally
-        {
-            dup2(stderr, 2);
-            close(stderr);
-        }
-        List<string> mci = File.ReadAllLines(output)
+        });
+        List<string> mci = output.Split('\n')
             .Where(l => l.StartsWith("mci: ")).Select(l => l.Substring(5)).ToList();
         mci = mci.Skip(mci.IndexOf("open music/GrumpyAcid.mp3 type MPEGVideo alias RXMP3")).ToList();
         Assert.Equal(new[]
@@ -361,15 +323,15 @@ public class ShowTests
         AppCode app = Start();
         Form window = (Form)Field(app, "mWindow");
         Play(1);
-        Key(window, Keys.P, true);
+        TestEngine.Key(window, Keys.P, true);
         Play(2);
-        Key(window, Keys.P, false);
+        TestEngine.Key(window, Keys.P, false);
         using (Image saved = Image.FromFile("save.jpg"))
         {
             Assert.Equal(new Size(800, 600), saved.Size);
         }
         Assert.True(window.Created);
-        Key(window, Keys.Escape, true);
+        TestEngine.Key(window, Keys.Escape, true);
         Play(3);
         Assert.False(window.Created);
         // The main loop ends once the window is gone.
