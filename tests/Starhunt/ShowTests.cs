@@ -34,11 +34,6 @@ public class ShowTests
         get { return AppCode.GamestateManager.ActualGamestate.Level; }
     }
 
-    private static object Field(object owner, string name)
-    {
-        return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-    }
-
     /// <summary>
     /// Sets the show's time and the length of the last frame.
     /// </summary>
@@ -73,7 +68,7 @@ public class ShowTests
     public void StartsTheLevelInTheWindowTheSettingsDescribe()
     {
         AppCode app = Start();
-        Form window = (Form)Field(app, "mWindow");
+        Form window = EngineProbe.Field<Form>(app, "mWindow");
         Assert.Equal(new Size(800, 600), window.ClientSize);
         Assert.Equal("Starhunt", window.Text);
         Assert.True(window.Visible);
@@ -92,7 +87,7 @@ public class ShowTests
     {
         Start();
         List<string> changes = new List<string>();
-        foreach (RXAction action in (List<RXAction>)Field(RXCore.ActionQueue, "mQueue"))
+        foreach (RXAction action in EngineProbe.Field<List<RXAction>>(RXCore.ActionQueue, "mQueue"))
         {
             string name = action.Action.Method.DeclaringType.Name + "." + action.Action.Method.Name;
             if (name != "RXCore.RXUpdate" && name != "AppCode.Render" && name != "AppCode.Update")
@@ -110,23 +105,23 @@ public class ShowTests
             "AppCode.QuitDemo()@92",
         }, changes);
 
-        RXQuadTree tree = (RXQuadTree)Field(Level, "mQuadTree");
+        RXQuadTree tree = EngineProbe.Field<RXQuadTree>(Level, "mQuadTree");
         Assert.Equal(2, tree.Objects.Count);
         Assert.All(tree.Objects, o => Assert.Equal("standard.fx", o.Effect));
-        List<RXShadowmapLight> shadowLights = (List<RXShadowmapLight>)Field(Level, "mShadowmapLights");
+        List<RXShadowmapLight> shadowLights = EngineProbe.Field<List<RXShadowmapLight>>(Level, "mShadowmapLights");
         Assert.Equal(2, tree.Lights.Count);
         Assert.Contains(Assert.Single(shadowLights), tree.Lights);
-        Assert.False((bool)Field(((IList)Field(Level, "mFires"))[0], "mActivated"));
+        Assert.False(EngineProbe.Field<bool>(EngineProbe.Field<IList>(Level, "mFires")[0], "mActivated"));
         Assert.Equal(new[] { "DOF.fx", "blur.fx", "depth.fx", "particle.fx", "particledepth.fx", "shadow.fx", "standard.fx" },
             RXCore.EffectCache.Keys.OrderBy(k => k, StringComparer.Ordinal));
         foreach (string target in new[] { "mRenderTarget", "mSecondRenderTarget", "mDepthTarget" })
         {
-            SurfaceDescription size = ((Texture)Field(Level, target)).GetSurfaceLevel(0).Description;
+            SurfaceDescription size = EngineProbe.Field<Texture>(Level, target).GetSurfaceLevel(0).Description;
             Assert.Equal(800, size.Width);
             Assert.Equal(600, size.Height);
         }
-        Assert.Equal(4, ((IList)Field(Level, "mFonts")).Count);
-        Assert.NotNull(Field(Level, "mMp3player"));
+        Assert.Equal(4, EngineProbe.Field<IList>(Level, "mFonts").Count);
+        Assert.NotNull(EngineProbe.Field<object>(Level, "mMp3player"));
 
         // The clock counts from the end of loading.
         for (int i = 0; i < 30; i++)
@@ -141,7 +136,7 @@ public class ShowTests
     {
         Start();
         Play(0);
-        Player player = (Player)Field(Level, "mPlayer");
+        Player player = EngineProbe.Field<Player>(Level, "mPlayer");
         // 46 s is half of the 0..92 window: the middle keys.
         Clock(46, 0);
         Level.Update();
@@ -173,7 +168,7 @@ public class ShowTests
         Play(0);
         Clock(46, 0);
         Level.Update();
-        RXQuadTree tree = (RXQuadTree)Field(Level, "mQuadTree");
+        RXQuadTree tree = EngineProbe.Field<RXQuadTree>(Level, "mQuadTree");
         Assert.Equal(2, tree.Objects.Count);
         RXRenderableElement rising = tree.Objects.Single(o => o.Position.Y > 0);
         AssertNear(new RXVector3(0, 8, 0), rising.Position);
@@ -184,7 +179,7 @@ public class ShowTests
         AssertNear(new RXVector3(25, -5, 20), tree.Objects.Single(o => o != rising).Position);
 
         Assert.Equal(2, tree.Lights.Count);
-        RXLight light = ((List<RXShadowmapLight>)Field(Level, "mShadowmapLights"))[0];
+        RXLight light = EngineProbe.Field<List<RXShadowmapLight>>(Level, "mShadowmapLights")[0];
         AssertNear(new RXVector3(30, 45, 30), light.Position);
         Assert.All(light.Nodes, n => Assert.NotEqual(RXIntersection.Outside, n.mBoundingBox.ContainsBSphere(light.Position, light.Radius)));
         Assert.All(tree.Objects, o => Assert.Equal(2, o.Lights.Count));
@@ -195,14 +190,14 @@ public class ShowTests
     {
         Start();
         Play(9);
-        object fire = ((IList)Field(Level, "mFires"))[0];
-        Assert.False((bool)Field(fire, "mActivated"));
+        object fire = EngineProbe.Field<IList>(Level, "mFires")[0];
+        Assert.False(EngineProbe.Field<bool>(fire, "mActivated"));
         Play(10);
-        Assert.True((bool)Field(fire, "mActivated"));
+        Assert.True(EngineProbe.Field<bool>(fire, "mActivated"));
         // Half way along its path, which runs from 10 to 92.
         Clock(51, 0);
         Level.Update();
-        AssertNear(new RXVector3(-20, 10, -15), (RXVector3)Field(fire, "mPos"));
+        AssertNear(new RXVector3(-20, 10, -15), EngineProbe.Field<RXVector3>(fire, "mPos"));
 
         // Twelve updates of 1 s drain every first lifetime (at most 1, at 0.1 a second).
         for (int i = 0; i < 12; i++)
@@ -210,9 +205,9 @@ public class ShowTests
             Clock(86, 1);
             Level.Update();
         }
-        float fade = (((Player)Field(Level, "mPlayer")).Brightness + 1) / 2;
+        float fade = (EngineProbe.Field<Player>(Level, "mPlayer").Brightness + 1) / 2;
         Assert.InRange(fade, 0.1f, 0.9f);
-        foreach (RXParticle p in (RXParticle[])Field(fire, "mParticles"))
+        foreach (RXParticle p in EngineProbe.Field<RXParticle[]>(fire, "mParticles"))
         {
             Assert.InRange(p.Postion.Y * p.Postion.Y + p.Postion.Z * p.Postion.Z, 0, 0.4901f);
             Assert.InRange(p.Postion.X, 0, 15);
@@ -236,13 +231,13 @@ public class ShowTests
         Assert.Equal(12 * (6 * 2 + 2 + 2) + 250 * 2, device.PrimitiveCount[PrimitiveType.TriangleList] - lists);
         // Two depth of field passes, each a full-screen strip of two triangles.
         Assert.Equal(2 * 2, device.PrimitiveCount[PrimitiveType.TriangleStrip] - strips);
-        Effect dof = (Effect)Field(RXCore.EffectCache["DOF.fx"], "mEffect");
-        Assert.Same(Field(Level, "mSecondRenderTarget"), dof.GetValue("ImageTexture"));
-        Assert.Same(Field(Level, "mDepthTarget"), dof.GetValue("DepthTexture"));
-        Assert.Equal(((Player)Field(Level, "mPlayer")).Brightness, dof.GetValue("Brightness"));
+        Effect dof = EngineProbe.Field<Effect>(RXCore.EffectCache["DOF.fx"], "mEffect");
+        Assert.Same(EngineProbe.Field<object>(Level, "mSecondRenderTarget"), dof.GetValue("ImageTexture"));
+        Assert.Same(EngineProbe.Field<object>(Level, "mDepthTarget"), dof.GetValue("DepthTexture"));
+        Assert.Equal(EngineProbe.Field<Player>(Level, "mPlayer").Brightness, dof.GetValue("Brightness"));
         // The models' shader got the shadow light's cube map, and no effect missed a value.
-        Effect standard = (Effect)Field(RXCore.EffectCache["standard.fx"], "mEffect");
-        Assert.Same(((List<RXShadowmapLight>)Field(Level, "mShadowmapLights"))[0].Shadowmap, standard.GetValue("ShadowTexture0"));
+        Effect standard = EngineProbe.Field<Effect>(RXCore.EffectCache["standard.fx"], "mEffect");
+        Assert.Same(EngineProbe.Field<List<RXShadowmapLight>>(Level, "mShadowmapLights")[0].Shadowmap, standard.GetValue("ShadowTexture0"));
         Assert.DoesNotContain("Error", TestEngine.Log());
         Assert.Same(backBuffer, device.GetRenderTarget(0));
         Assert.True(device.RenderState.ZBufferWriteEnable);
@@ -254,7 +249,7 @@ public class ShowTests
     {
         Start();
         Play(0);
-        List<RXFont> fonts = ((IList)Field(Level, "mFonts")).Cast<RXFont>().ToList();
+        List<RXFont> fonts = EngineProbe.Field<IList>(Level, "mFonts").Cast<RXFont>().ToList();
         Assert.Equal("\"SHOWCASE\"", fonts[0].Text);
         Assert.All(fonts, f => Assert.Equal(0, f.Color.A));
         // Each fade lasts 1 s from the time its action runs.
@@ -321,7 +316,7 @@ public class ShowTests
     public void PSavesTheSceneAndEscapeEndsTheShow()
     {
         AppCode app = Start();
-        Form window = (Form)Field(app, "mWindow");
+        Form window = EngineProbe.Field<Form>(app, "mWindow");
         Play(1);
         TestEngine.Key(window, Keys.P, true);
         Play(2);
@@ -342,7 +337,7 @@ public class ShowTests
     public void TheShowEndsItselfAt92Seconds()
     {
         AppCode app = Start();
-        Form window = (Form)Field(app, "mWindow");
+        Form window = EngineProbe.Field<Form>(app, "mWindow");
         Play(91);
         Assert.True(window.Created);
         Play(92);
@@ -372,7 +367,7 @@ public class ShowTests
         Player player = new Player();
         Starfield stars = new Starfield(3, 1, player);
         stars.Init();
-        RXParticle[] field = (RXParticle[])Field(stars, "mParticles");
+        RXParticle[] field = EngineProbe.Field<RXParticle[]>(stars, "mParticles");
         field[0].Postion = new RXVector3(0, 5, -90);
         field[1].Postion = new RXVector3(0, 5, -500);
         field[2].Postion = new RXVector3(10, 5, -450);
