@@ -7,11 +7,6 @@ using Xunit;
 
 public class EffectTests
 {
-    private static object Value(RXEffect effect, string path)
-    {
-        return EngineProbe.Value(effect, path);
-    }
-
     [Fact]
     public void LoadSortsParametersBySemantic()
     {
@@ -29,20 +24,20 @@ public class EffectTests
         Assert.DoesNotContain("Missing Parameter:View", log);
         Assert.DoesNotContain("Missing Parameter:World", log);
         Assert.DoesNotContain("Missing Parameter:Unused", log);
-        Assert.Null(Value(effect, "Count"));
-        Assert.Null(Value(effect, "World"));
+        Assert.Null(EngineProbe.Value(effect, "Count"));
+        Assert.Null(EngineProbe.Value(effect, "World"));
 
         // World semantics follow RXCore.World; camera semantics are set only by SetGlobalParam.
         effect.SetEffect();
-        Assert.Equal(DXMath.ToDXMatrix(RXCore.World), Value(effect, "World"));
-        Assert.Equal(DXMath.ToDXMatrix(RXCore.World * RXCore.Camera.ViewProjection), Value(effect, "WorldViewProjection"));
-        Assert.Null(Value(effect, "View"));
+        Assert.Equal(DXMath.ToDXMatrix(RXCore.World), EngineProbe.Value(effect, "World"));
+        Assert.Equal(DXMath.ToDXMatrix(RXCore.World * RXCore.Camera.ViewProjection), EngineProbe.Value(effect, "WorldViewProjection"));
+        Assert.Null(EngineProbe.Value(effect, "View"));
 
         RXCore.Camera.SetCamView(new RXVector3(4, 5, 6), new RXVector3(0, 0, 0), new RXVector3(0, 1, 0));
         effect.SetGlobalParam();
-        Assert.Equal(DXMath.ToDXMatrix(RXCore.Camera.View), Value(effect, "View"));
-        Assert.Equal(new Vector4(4, 5, 6, 1), Value(effect, "ViewPos"));
-        Assert.Equal(new Vector4(640, 480, 0, 0), Value(effect, "RenderTargetDimensions"));
+        Assert.Equal(DXMath.ToDXMatrix(RXCore.Camera.View), EngineProbe.Value(effect, "View"));
+        Assert.Equal(new Vector4(4, 5, 6, 1), EngineProbe.Value(effect, "ViewPos"));
+        Assert.Equal(new Vector4(640, 480, 0, 0), EngineProbe.Value(effect, "RenderTargetDimensions"));
         Assert.Equal("Main", EngineProbe.Field<Effect>(effect, "mEffect").Technique.Path);
     }
 
@@ -63,25 +58,25 @@ public class EffectTests
         list["Size"] = 2.5f;
         list["Count"] = 4;
         effect.SetEffect(list);
-        Assert.Same(texture, Value(effect, "DiffuseMap"));
-        Assert.Equal(new Vector4(1, 2, 3, 1), Value(effect, "Direction"));
-        Assert.Equal(DXMath.ToDXMatrix(bone), Value(effect, "Bone"));
-        Assert.Equal(2.5f, Value(effect, "Size"));
-        Assert.Equal(4, Value(effect, "Count"));
+        Assert.Same(texture, EngineProbe.Value(effect, "DiffuseMap"));
+        Assert.Equal(new Vector4(1, 2, 3, 1), EngineProbe.Value(effect, "Direction"));
+        Assert.Equal(DXMath.ToDXMatrix(bone), EngineProbe.Value(effect, "Bone"));
+        Assert.Equal(2.5f, EngineProbe.Value(effect, "Size"));
+        Assert.Equal(4, EngineProbe.Value(effect, "Count"));
         // SetEffect takes no colours or bools.
-        Assert.Null(Value(effect, "Color"));
-        Assert.Null(Value(effect, "Glow"));
+        Assert.Null(EngineProbe.Value(effect, "Color"));
+        Assert.Null(EngineProbe.Value(effect, "Glow"));
 
         effect.SetParam("Color", new RXColor(128, 64, 0));
         effect.SetParam("Glow", true);
         effect.SetParam("Direction", new RXVector2(5, 6));
         effect.SetParam("World", bone);
         effect.SetParam("WorldViewProjection", bone);
-        Assert.Equal(new Vector4(0.5f, 0.25f, 0, 255 / 256f), Value(effect, "Color"));
-        Assert.Equal(true, Value(effect, "Glow"));
-        Assert.Equal(new Vector4(5, 6, 0, 1), Value(effect, "Direction"));
-        Assert.Equal(DXMath.ToDXMatrix(bone), Value(effect, "World"));
-        Assert.Equal(DXMath.ToDXMatrix(bone), Value(effect, "WorldViewProjection"));
+        Assert.Equal(new Vector4(0.5f, 0.25f, 0, 255 / 256f), EngineProbe.Value(effect, "Color"));
+        Assert.Equal(true, EngineProbe.Value(effect, "Glow"));
+        Assert.Equal(new Vector4(5, 6, 0, 1), EngineProbe.Value(effect, "Direction"));
+        Assert.Equal(DXMath.ToDXMatrix(bone), EngineProbe.Value(effect, "World"));
+        Assert.Equal(DXMath.ToDXMatrix(bone), EngineProbe.Value(effect, "WorldViewProjection"));
         Assert.DoesNotContain("Param set Error!", TestEngine.Log());
 
         effect.SetParam("Missing", 1.0f);

@@ -8,11 +8,6 @@ using Xunit;
 
 public class RenderTests
 {
-    private static int Drawn(PrimitiveType type)
-    {
-        return EngineProbe.Drawn(type);
-    }
-
     private static string Usages(VertexElement[] elements)
     {
         return string.Join(" ", elements.Where(e => e.Stream != 255)
@@ -25,32 +20,32 @@ public class RenderTests
         EngineProbe.StartWith();
         RXImmediateRenderer renderer = RXCore.IMRenderer;
         RXColor red = new RXColor(255, 0, 0);
-        int lines = Drawn(PrimitiveType.LineList);
+        int lines = EngineProbe.Drawn(PrimitiveType.LineList);
         renderer.RenderAABox(new RXVector3(0, 0, 0), new RXVector3(1, 2, 3), red);
-        Assert.Equal(lines += 12, Drawn(PrimitiveType.LineList));
+        Assert.Equal(lines += 12, EngineProbe.Drawn(PrimitiveType.LineList));
         renderer.RenderFrustum(RXCore.Camera.ViewProjection, red);
-        Assert.Equal(lines += 12, Drawn(PrimitiveType.LineList));
+        Assert.Equal(lines += 12, EngineProbe.Drawn(PrimitiveType.LineList));
         // 64 segments to a circle, two circles of 16 to a sphere; stepping the angle in floats
         // may add an overlapping one.
         renderer.RenderCircle(new RXCircle(new RXVector3(0, 0, 0), 1), red);
-        Assert.InRange(Drawn(PrimitiveType.LineList) - lines, 64, 65);
-        lines = Drawn(PrimitiveType.LineList);
+        Assert.InRange(EngineProbe.Drawn(PrimitiveType.LineList) - lines, 64, 65);
+        lines = EngineProbe.Drawn(PrimitiveType.LineList);
         renderer.RenderSphere(new RXVector3(0, 0, 0), 1, red);
-        Assert.InRange(Drawn(PrimitiveType.LineList) - lines, 2 * 16, 2 * 17);
-        lines = Drawn(PrimitiveType.LineList);
+        Assert.InRange(EngineProbe.Drawn(PrimitiveType.LineList) - lines, 2 * 16, 2 * 17);
+        lines = EngineProbe.Drawn(PrimitiveType.LineList);
         // Positions on stream 0 and colours on stream 1; lighting is back on after each batch.
         Assert.Equal("0:0:Position0 1:0:Color0", Usages(EngineProbe.Declaration()));
         Assert.True(RXCore.RXDevice.RenderState.Lighting);
 
         // Queued points and lines are drawn once, with depth testing off until they are done.
-        int points = Drawn(PrimitiveType.PointList);
+        int points = EngineProbe.Drawn(PrimitiveType.PointList);
         renderer.Points.Add(new RXVector3(1, 0, 0));
         renderer.Points.Add(new RXVector3(2, 0, 0));
         renderer.Lines.Add(new RXLine(new RXVector3(0, 0, 0), new RXVector3(1, 1, 1)));
         renderer.RenderBuffer();
         renderer.RenderBuffer();
-        Assert.Equal(points + 2, Drawn(PrimitiveType.PointList));
-        Assert.Equal(lines + 1, Drawn(PrimitiveType.LineList));
+        Assert.Equal(points + 2, EngineProbe.Drawn(PrimitiveType.PointList));
+        Assert.Equal(lines + 1, EngineProbe.Drawn(PrimitiveType.LineList));
         Assert.True(RXCore.RXDevice.RenderState.ZBufferEnable);
     }
 
@@ -92,16 +87,16 @@ public class RenderTests
         Assert.Equal(12, stride);
         Assert.Equal("0:0:Position0", Usages(EngineProbe.Declaration()));
 
-        int[] before = new int[] { Drawn(PrimitiveType.TriangleList), Drawn(PrimitiveType.TriangleStrip),
-            Drawn(PrimitiveType.LineList), Drawn(PrimitiveType.LineStrip), Drawn(PrimitiveType.PointList) };
+        int[] before = new int[] { EngineProbe.Drawn(PrimitiveType.TriangleList), EngineProbe.Drawn(PrimitiveType.TriangleStrip),
+            EngineProbe.Drawn(PrimitiveType.LineList), EngineProbe.Drawn(PrimitiveType.LineStrip), EngineProbe.Drawn(PrimitiveType.PointList) };
         buffer.Render(PrimitiveType.TriangleList);
         buffer.Render(PrimitiveType.TriangleStrip);
         buffer.Render(PrimitiveType.LineList);
         buffer.Render(PrimitiveType.LineStrip);
         buffer.Render(PrimitiveType.PointList);
         Assert.Equal(new int[] { before[0] + 4, before[1] + 10, before[2] + 6, before[3] + 11, before[4] },
-            new int[] { Drawn(PrimitiveType.TriangleList), Drawn(PrimitiveType.TriangleStrip),
-                Drawn(PrimitiveType.LineList), Drawn(PrimitiveType.LineStrip), Drawn(PrimitiveType.PointList) });
+            new int[] { EngineProbe.Drawn(PrimitiveType.TriangleList), EngineProbe.Drawn(PrimitiveType.TriangleStrip),
+                EngineProbe.Drawn(PrimitiveType.LineList), EngineProbe.Drawn(PrimitiveType.LineStrip), EngineProbe.Drawn(PrimitiveType.PointList) });
     }
 
     [Fact]
@@ -126,9 +121,9 @@ public class RenderTests
         Assert.Equal(12, stride);
         EngineProbe.Stream(2, out stride);
         Assert.Equal(8, stride);
-        int triangles = Drawn(PrimitiveType.TriangleList);
+        int triangles = EngineProbe.Drawn(PrimitiveType.TriangleList);
         geometry.Render();
-        Assert.Equal(triangles + 2, Drawn(PrimitiveType.TriangleList));
+        Assert.Equal(triangles + 2, EngineProbe.Drawn(PrimitiveType.TriangleList));
 
         RXGeometry strip = new RXGeometry(new RXMesh());
         strip.Positions = geometry.Positions;
@@ -141,9 +136,9 @@ public class RenderTests
         strip.Activate();
         Assert.NotNull(RXCore.RXDevice.Indices);
         Assert.Equal("0:0:Position0", Usages(EngineProbe.Declaration()));
-        int strips = Drawn(PrimitiveType.TriangleStrip);
+        int strips = EngineProbe.Drawn(PrimitiveType.TriangleStrip);
         strip.Render();
-        Assert.Equal(strips + 4, Drawn(PrimitiveType.TriangleStrip));
+        Assert.Equal(strips + 4, EngineProbe.Drawn(PrimitiveType.TriangleStrip));
     }
 
     [Fact]
@@ -152,9 +147,9 @@ public class RenderTests
         EngineProbe.StartWith();
         foreach (RXRenderableElement quad in new RXRenderableElement[] { new RXFSQuad(), new RXSAQuad(4) })
         {
-            int strips = Drawn(PrimitiveType.TriangleStrip);
+            int strips = EngineProbe.Drawn(PrimitiveType.TriangleStrip);
             quad.Render();
-            Assert.Equal(strips + 2, Drawn(PrimitiveType.TriangleStrip));
+            Assert.Equal(strips + 2, EngineProbe.Drawn(PrimitiveType.TriangleStrip));
             Assert.Equal("0:0:Position0 1:0:TextureCoordinate0", Usages(EngineProbe.Declaration()));
             int stride;
             RXVector3[] positions = (RXVector3[])EngineProbe.Stream(0, out stride);
@@ -180,9 +175,9 @@ public class RenderTests
             particles[i].Color = new RXVector4(1, 0, 0, i);
         }
         system.Particles = particles;
-        int triangles = Drawn(PrimitiveType.TriangleList);
+        int triangles = EngineProbe.Drawn(PrimitiveType.TriangleList);
         system.Render();
-        Assert.Equal(triangles + 6, Drawn(PrimitiveType.TriangleList));
+        Assert.Equal(triangles + 6, EngineProbe.Drawn(PrimitiveType.TriangleList));
         Assert.Equal("0:0:Position0 1:0:TextureCoordinate0 2:0:TextureCoordinate1 3:0:TextureCoordinate2 4:0:TextureCoordinate3",
             Usages(EngineProbe.Declaration()));
         // Each particle's position and colour fill its six vertices.
@@ -215,9 +210,9 @@ public class RenderTests
         RXShadowmapLight shadow = new RXShadowmapLight("lamp", new RXVector3(0, 9, 0), 20, Color.White, 1, 0, 64);
         entity.Lights.Add(new RXLight("fire", new RXVector3(3, 4, 5), 10, Color.Red, 1, 0.5f));
         entity.Lights.Add(shadow);
-        int triangles = Drawn(PrimitiveType.TriangleList);
+        int triangles = EngineProbe.Drawn(PrimitiveType.TriangleList);
         entity.Render();
-        Assert.Equal(triangles + 12, Drawn(PrimitiveType.TriangleList));
+        Assert.Equal(triangles + 12, EngineProbe.Drawn(PrimitiveType.TriangleList));
 
         Assert.Equal(1, EngineProbe.Value(effect, "NumLights"));
         Assert.Equal(1, EngineProbe.Value(effect, "NumShadowmap"));
@@ -246,9 +241,9 @@ public class RenderTests
         Surface depth = RXCore.RXDevice.DepthStencilSurface;
         RXCore.RXDevice.RenderState.CullMode = Cull.None;
 
-        int triangles = Drawn(PrimitiveType.TriangleList);
+        int triangles = EngineProbe.Drawn(PrimitiveType.TriangleList);
         light.RenderShadowmap(tree);
-        Assert.Equal(triangles + 6 * 2 * 12, Drawn(PrimitiveType.TriangleList));
+        Assert.Equal(triangles + 6 * 2 * 12, EngineProbe.Drawn(PrimitiveType.TriangleList));
         Assert.Equal(new Vector4(1, 2, 3, 1), EngineProbe.Value(effect, "LightPos"));
         Assert.Same(target, RXCore.RXDevice.GetRenderTarget(0));
         Assert.Same(depth, RXCore.RXDevice.DepthStencilSurface);

@@ -7,14 +7,6 @@ using Xunit;
 
 public class SoundTests
 {
-    /// <summary>
-    /// The MCI commands the action sends: the winmm stand-in writes each to standard error.
-    /// </summary>
-    private static string Mci(Action action)
-    {
-        return TestEngine.StandardError(action);
-    }
-
     [Fact]
     public void Mp3PlaysStopsAndSetsALogVolume()
     {
@@ -22,18 +14,18 @@ public class SoundTests
         File.WriteAllBytes("music.mp3", new byte[0]);
         RXMp3 player = RXCore.MP3Player;
 
-        Assert.Contains("mci: open music.mp3 type MPEGVideo alias RXMP3\nmci: play RXMP3 from 0\n", Mci(() => player.Play("music.mp3")));
+        Assert.Contains("mci: open music.mp3 type MPEGVideo alias RXMP3\nmci: play RXMP3 from 0\n", TestEngine.StandardError(() => player.Play("music.mp3")));
         Assert.True(player.Stop());
         Assert.False(player.Stop());
-        Assert.DoesNotContain("open", Mci(() => player.Play("missing.mp3")));
+        Assert.DoesNotContain("open", TestEngine.StandardError(() => player.Play("missing.mp3")));
         Assert.False(player.Stop());
 
-        Assert.Equal("mci: setaudio RXMP3 output volume to 346\n", Mci(() => player.SetVolume(0.5f)));
-        Assert.Equal("mci: setaudio RXMP3 output volume to 2302\n", Mci(() => player.SetVolume(1.0f)));
-        Assert.Equal("", Mci(() => player.SetVolume(0.5)));
+        Assert.Equal("mci: setaudio RXMP3 output volume to 346\n", TestEngine.StandardError(() => player.SetVolume(0.5f)));
+        Assert.Equal("mci: setaudio RXMP3 output volume to 2302\n", TestEngine.StandardError(() => player.SetVolume(1.0f)));
+        Assert.Equal("", TestEngine.StandardError(() => player.SetVolume(0.5)));
 
         // A fade sets the volume of its elapsed part on each update, and the end volume once.
-        string fade = Mci(() =>
+        string fade = TestEngine.StandardError(() =>
         {
             RXCore.Timer.Start();
             player.FadeIn(0.4f);

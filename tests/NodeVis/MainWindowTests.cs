@@ -114,11 +114,6 @@ public class MainWindowTests : IDisposable
         Vis.Update();
     }
 
-    private static int Drawn(PrimitiveType type)
-    {
-        return RXCore.RXDevice.PrimitiveCount[type];
-    }
-
     private static string Pair(Connection c)
     {
         return string.Compare(c.Node1.Name, c.Node2.Name) < 0 ? c.Node1.Name + "-" + c.Node2.Name : c.Node2.Name + "-" + c.Node1.Name;
@@ -131,14 +126,14 @@ public class MainWindowTests : IDisposable
         Assert.Equal(RenderPanel.ClientSize.Height, RXCore.RXDevice.PresentationParameters.BackBufferHeight);
 
         Stopwatch watch = Stopwatch.StartNew();
-        while (Drawn(PrimitiveType.LineList) == 0 && watch.ElapsedMilliseconds < 2000)
+        while (EngineProbe.Drawn(PrimitiveType.LineList) == 0 && watch.ElapsedMilliseconds < 2000)
         {
             Application.DoEvents();
             Thread.Sleep(5);
         }
         // Five rings each frame, and nothing else before a graph is loaded.
-        Assert.NotEqual(0, Drawn(PrimitiveType.LineList));
-        Assert.Equal(0, Drawn(PrimitiveType.LineList) % (5 * RingLines));
+        Assert.NotEqual(0, EngineProbe.Drawn(PrimitiveType.LineList));
+        Assert.Equal(0, EngineProbe.Drawn(PrimitiveType.LineList) % (5 * RingLines));
     }
 
     [Fact]
@@ -290,9 +285,9 @@ public class MainWindowTests : IDisposable
         Panel panel = RenderPanel;
         Func<int> frame = () =>
         {
-            int before = Drawn(PrimitiveType.LineList);
+            int before = EngineProbe.Drawn(PrimitiveType.LineList);
             Vis.Render();
-            return Drawn(PrimitiveType.LineList) - before;
+            return EngineProbe.Drawn(PrimitiveType.LineList) - before;
         };
         Assert.Equal(5 * RingLines, frame());
 
@@ -375,11 +370,11 @@ public class MainWindowTests : IDisposable
     {
         Vis.LoadFile(Sample("family.ego"));
         Settle();
-        int lines = Drawn(PrimitiveType.LineList);
-        int quads = Drawn(PrimitiveType.TriangleStrip);
+        int lines = EngineProbe.Drawn(PrimitiveType.LineList);
+        int quads = EngineProbe.Drawn(PrimitiveType.TriangleStrip);
         Vis.Render();
-        Assert.Equal(5 * RingLines + 18, Drawn(PrimitiveType.LineList) - lines);
-        Assert.Equal(2 * 12, Drawn(PrimitiveType.TriangleStrip) - quads);
+        Assert.Equal(5 * RingLines + 18, EngineProbe.Drawn(PrimitiveType.LineList) - lines);
+        Assert.Equal(2 * 12, EngineProbe.Drawn(PrimitiveType.TriangleStrip) - quads);
 
         // Each link queues its line between its nodes' places for the next RenderBuffer.
         Connection link = Vis.Nodes["9"].Connections[0];
@@ -390,11 +385,11 @@ public class MainWindowTests : IDisposable
 
         // Zoomed in to four rings: Hans on ring 4 and his two links are left out.
         Vis.Zoom(-500);
-        lines = Drawn(PrimitiveType.LineList);
-        quads = Drawn(PrimitiveType.TriangleStrip);
+        lines = EngineProbe.Drawn(PrimitiveType.LineList);
+        quads = EngineProbe.Drawn(PrimitiveType.TriangleStrip);
         Vis.Render();
-        Assert.Equal(4 * RingLines + 16, Drawn(PrimitiveType.LineList) - lines);
-        Assert.Equal(2 * 11, Drawn(PrimitiveType.TriangleStrip) - quads);
+        Assert.Equal(4 * RingLines + 16, EngineProbe.Drawn(PrimitiveType.LineList) - lines);
+        Assert.Equal(2 * 11, EngineProbe.Drawn(PrimitiveType.TriangleStrip) - quads);
 
         // With the quads held back, stream 1 keeps the colours of the last batch of lines drawn:
         // tree links in their own colour, the others lightened to at least 200.
