@@ -267,27 +267,25 @@ namespace Microsoft.DirectX.Direct3D
     public class Font
     {
         private int mHeight;
-        private FontStyle mStyle;
-        private string mFaceName;
+        private System.Drawing.Font mDrawingFont;
 
         public Font(Device device, int height, int width, FontWeight weight, int miplevels, bool italic, CharacterSet charset, Precision outputPrecision, FontQuality quality, PitchAndFamily pitchFamily, string faceName)
         {
             mHeight = height;
-            mStyle = weight == FontWeight.Bold ? FontStyle.Bold : FontStyle.Regular;
+            FontStyle style = weight == FontWeight.Bold ? FontStyle.Bold : FontStyle.Regular;
             if (italic)
             {
-                mStyle |= FontStyle.Italic;
+                style |= FontStyle.Italic;
             }
-            mFaceName = faceName;
+            mDrawingFont = new System.Drawing.Font(faceName, height, style, GraphicsUnit.Pixel);
         }
 
         public Rectangle MeasureString(Sprite sprite, string text, DrawTextFormat format, Color color)
         {
             using (Bitmap bitmap = new Bitmap(1, 1))
             using (Graphics graphics = Graphics.FromImage(bitmap))
-            using (System.Drawing.Font font = new System.Drawing.Font(mFaceName, mHeight, mStyle, GraphicsUnit.Pixel))
             {
-                SizeF size = graphics.MeasureString(text, font);
+                SizeF size = graphics.MeasureString(text, mDrawingFont);
                 return new Rectangle(0, 0, (int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height));
             }
         }
@@ -299,6 +297,7 @@ namespace Microsoft.DirectX.Direct3D
 
         public void Dispose()
         {
+            mDrawingFont.Dispose();
         }
     }
 }
