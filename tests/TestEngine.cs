@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -114,16 +113,5 @@ public static class TestEngine
         RXCore core = new RXCore(window, window, false, window.ClientSize.Width, window.ClientSize.Height, false, false, false);
         Assert.True(core.InitializeGraphics());
         return core;
-    }
-
-    /// <summary>
-    /// Starts the engine on a new 640x480 window in a new empty working folder.
-    /// </summary>
-    public static RXCore Start()
-    {
-        EnterNewFolder(Root);
-        Form window = new Form();
-        window.ClientSize = new Size(640, 480);
-        return Start(window);
     }
 }

@@ -122,7 +122,7 @@ namespace Tests.Engine
         [Fact]
         public void FrustumFromTheCameraSortsSpheresAndBoxes()
         {
-            TestEngine.Start();
+            EngineProbe.StartWith();
             // 90° high, 4:3 wide, near 1, far 500, looking along +X.
             RXCore.Camera.SetCamView(new RXVector3(0, 0, 0), new RXVector3(1, 0, 0), new RXVector3(0, 1, 0));
             RXFrustum frustum = RXCore.Camera.Frustum;

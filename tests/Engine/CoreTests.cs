@@ -12,7 +12,7 @@ namespace Tests.Engine
         [Fact]
         public void InitializeGraphicsMakesTheDevicesAndUpdateRunsTheQueue()
         {
-            RXCore core = TestEngine.Start();
+            RXCore core = EngineProbe.StartWith();
             Form window = (Form)RXCore.Input.Parent;
 
             Assert.Equal(640, RXCore.BackbufferWidth);
@@ -43,7 +43,7 @@ namespace Tests.Engine
         [Fact]
         public void QueueFiresOnePerUpdateInTimeOrderAndDropsThreadActions()
         {
-            TestEngine.Start();
+            EngineProbe.StartWith();
             RXActionQueue queue = new RXActionQueue();
             string fired = "";
             RXAction.RXActionDelegate record = delegate(object p) { fired += (string)p; };
@@ -73,7 +73,7 @@ namespace Tests.Engine
         [Fact]
         public void TimerSumsTheElapsedSecondsUntilReset()
         {
-            TestEngine.Start();
+            EngineProbe.StartWith();
             RXTimer timer = RXCore.Timer;
             timer.Start();
             Thread.Sleep(50);

@@ -22,7 +22,7 @@ namespace Tests.Engine
         [Fact]
         public void TreeLinksObjectsAndLightsInItsLeavesAndCullsByTheFrustum()
         {
-            TestEngine.Start();
+            EngineProbe.StartWith();
             // Depth 2 over 100 x 100: sixteen leaves of 25 x 25.
             RXQuadTree tree = new RXQuadTree(2, 100, RXAxis.YAxis, 20);
             Thing a = new Thing(30, 30, 1);
