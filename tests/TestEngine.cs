@@ -67,12 +67,20 @@ public static class TestEngine
     }
 
     /// <summary>
+    /// Calls a control's protected On… method, as Windows Forms does for a real event.
+    /// </summary>
+    public static void Raise(Control control, string method, EventArgs e)
+    {
+        typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { e.GetType() }, null)
+            .Invoke(control, new object[] { e });
+    }
+
+    /// <summary>
     /// Raises a key's KeyDown or KeyUp on the control, as the user's key would.
     /// </summary>
     public static void Key(Control control, Keys key, bool down)
     {
-        typeof(Control).GetMethod(down ? "OnKeyDown" : "OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(control, new object[] { new KeyEventArgs(key) });
+        Raise(control, down ? "OnKeyDown" : "OnKeyUp", new KeyEventArgs(key));
     }
 
     [DllImport("libc")]

@@ -71,15 +71,6 @@ public class MainWindowTests : IDisposable
         return Find<T>(c => c.Text == text);
     }
 
-    /// <summary>
-    /// Calls a control's protected On… method, as Windows Forms does for a real event.
-    /// </summary>
-    private static void Raise(Control control, string method, EventArgs e)
-    {
-        typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { e.GetType() }, null)
-            .Invoke(control, new object[] { e });
-    }
-
     private static MouseEventArgs Mouse(Point p, int delta)
     {
         return new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, delta);
@@ -101,7 +92,7 @@ public class MainWindowTests : IDisposable
     /// </summary>
     private string ClickAt(Point p)
     {
-        Raise(RenderPanel, "OnMouseDown", Mouse(p, 0));
+        TestEngine.Raise(RenderPanel, "OnMouseDown", Mouse(p, 0));
         return mWindow.Controls.OfType<StatusStrip>().Single().Items[0].Text;
     }
 
@@ -273,9 +264,9 @@ public class MainWindowTests : IDisposable
         ToolTip tip = typeof(MainWindow).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
             .Select(f => f.GetValue(mWindow)).OfType<ToolTip>().Single();
 
-        Raise(RenderPanel, "OnMouseMove", Mouse(PixelOf(Vis.Nodes["10"]), 0));
+        TestEngine.Raise(RenderPanel, "OnMouseMove", Mouse(PixelOf(Vis.Nodes["10"]), 0));
         Assert.Equal("Jakob\nMale\nHuber\nConnections: 3", tip.GetToolTip(RenderPanel));
-        Raise(RenderPanel, "OnMouseMove", Mouse(new Point(2, 2), 0));
+        TestEngine.Raise(RenderPanel, "OnMouseMove", Mouse(new Point(2, 2), 0));
         Assert.Equal("", tip.GetToolTip(RenderPanel));
     }
 
@@ -292,17 +283,17 @@ public class MainWindowTests : IDisposable
         Assert.Equal(5 * RingLines, frame());
 
         // One notch out passes zoom 20, two ring distances per ring: a sixth ring.
-        Raise(panel, "OnMouseWheel", Mouse(Point.Empty, -120));
+        TestEngine.Raise(panel, "OnMouseWheel", Mouse(Point.Empty, -120));
         Assert.Equal(6 * RingLines, frame());
-        Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 120));
+        TestEngine.Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 120));
         Assert.Equal(6 * RingLines, frame());
-        Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 120));
+        TestEngine.Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 120));
         Assert.Equal(5 * RingLines, frame());
         Assert.True(panel.ClientSize.Width > panel.ClientSize.Height);
         Assert.Equal(2 / 18.8f, RXCore.Camera.Projection.M22, 4);
 
         // The zoom never goes below 1.
-        Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 2000));
+        TestEngine.Raise(panel, "OnMouseWheel", Mouse(Point.Empty, 2000));
         Assert.Equal(2 / 18.8f, RXCore.Camera.Projection.M22, 4);
 
         mWindow.ClientSize = new Size(500, 900);
@@ -323,7 +314,7 @@ public class MainWindowTests : IDisposable
         Assert.Equal(0, nodes["Node7"].RingIndex);
 
         box.Text = "DE8";
-        Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+        TestEngine.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
         Assert.Equal(0, nodes["Node8"].RingIndex);
 
         box.Text = "";
