@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
@@ -261,8 +260,7 @@ public class MainWindowTests : IDisposable
     {
         Vis.LoadFile(Sample("family.ego"));
         Settle();
-        ToolTip tip = typeof(MainWindow).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-            .Select(f => f.GetValue(mWindow)).OfType<ToolTip>().Single();
+        ToolTip tip = EngineProbe.Field<ToolTip>(mWindow, "mToolTip");
 
         TestEngine.Raise(RenderPanel, "OnMouseMove", Mouse(PixelOf(Vis.Nodes["10"]), 0));
         Assert.Equal("Jakob\nMale\nHuber\nConnections: 3", tip.GetToolTip(RenderPanel));
