@@ -99,7 +99,7 @@ namespace RXEngine
 
 			EffectHandle ehandle = mEffect.GetTechnique(0);
 			int techcount = 1;
-			while (mEffect.FindNextValidTechnique(ehandle) != null)
+			while ((ehandle = mEffect.FindNextValidTechnique(ehandle)) != null)
 				techcount++;
 			mTechniquehandle = new EffectHandle[techcount];
 			mTechnique = new string[techcount];

@@ -1,5 +1,5 @@
 // Effect for the RXEffect tests: camera, world and object semantics, one parameter without a
-// semantic, and two passes.
+// semantic, and two techniques: Main with two passes, then Simple.
 float4x4 View : View;
 float4 ViewPos : ViewPos;
 float4 RenderTargetDimensions : RenderTargetDimensions;
@@ -20,6 +20,13 @@ technique Main
     {
     }
     pass P1
+    {
+    }
+}
+
+technique Simple
+{
+    pass P0
     {
     }
 }
