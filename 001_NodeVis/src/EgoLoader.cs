@@ -59,6 +59,10 @@ namespace NodeVis
             // that appears later in the file.
             while (sr.Peek() != -1) {
                 string[] line = parseLine(sr.ReadLine());
+                // Blank and short lines, with fewer than the seven columns, are passed over.
+                if (line.Length < 7) {
+                    continue;
+                }
                 // Column 0 is the key; a repeated key keeps only the first line's name, gender and
                 // group.
                 if (!mNodes.ContainsKey(line[0])) {
@@ -67,9 +71,11 @@ namespace NodeVis
                     // "F", so an F code is not mangled by the first step.
                     n.Text = line[5] + "\n" + line[1].Replace("M", "Male").Replace("F", "Female") + "\n" + line[6];
                     if (!categoryColors.ContainsKey(line[6])) {
-                        // Next(Count - 1) never returns the last remaining entry, and each pick is
-                        // removed, so the palette can run out after enough distinct groups.
-                        int index = rand.Next(colors.Count - 1);
+                        // Each pick is removed; once every colour is taken the palette starts over.
+                        if (colors.Count == 0) {
+                            colors.AddRange(colorsTemplate);
+                        }
+                        int index = rand.Next(colors.Count);
                         Color c = colors[index];
                         RXColor rxc = new RXColor(c.R, colors[index].G, colors[index].B);
                         colors.RemoveAt(index);
@@ -86,6 +92,9 @@ namespace NodeVis
             sr = new StreamReader(filename);
             while (sr.Peek() != -1) {
                 string[] line = parseLine(sr.ReadLine());
+                if (line.Length < 7) {
+                    continue;
+                }
                 
                 RXColor red = new RXColor(255, 0, 0);
                 createConnection(mSpouseConnections, line[0], line[2], red);

@@ -270,11 +270,11 @@ namespace NodeVis
                 }
             }
 
-            // Focus starts on the first surviving node numbered 51 or above.
+            // Focus starts on the first surviving node numbered 51 or above, else from Node1 on.
             int z = 51;
             while (!mNodes.ContainsKey("Node" + z.ToString()))
             {
-                z++;
+                z = (z >= numNodes) ? 1 : z + 1;
             }
             Visitor.SetFocusNode(mNodes["Node" + z.ToString()], mConnections, 0.3f, 1.0f, true);
             mMainNode = mNodes["Node" + z.ToString()];

@@ -155,6 +155,14 @@ public class MainWindowTests : IDisposable
             RXColor c = n.Color;
             Assert.Equal(Color.FromArgb(c.r, c.g, c.b), legend.Single(l => n.Text.EndsWith("\n" + l.Text)).BackColor);
         }
+
+        // Blank and short lines are passed over, and groups beyond the palette's 21 colours
+        // still get one.
+        File.WriteAllLines("groups.ego", Enumerable.Range(1, 30).Select(i => i + " M 0 0 0 Name" + i + " Group" + i)
+            .Concat(new[] { "", "31 F 0" }));
+        Vis.LoadFile("groups.ego");
+        Assert.Equal(30, Vis.Nodes.Count);
+        Assert.Equal(30, Find<FlowLayoutPanel>(p => p.Dock == DockStyle.Right).Controls.OfType<Label>().Count());
     }
 
     [Fact]
@@ -194,6 +202,11 @@ public class MainWindowTests : IDisposable
         while (!nodes.ContainsKey("Node" + z))
             z++;
         Assert.Equal(0, nodes["Node" + z].RingIndex);
+
+        // With fewer than 51 nodes the centre is the first surviving node from Node1 on.
+        Assert.True(System.Threading.Tasks.Task.Run(() => Vis.GenerateRandomNodes(30, 40)).Wait(5000));
+        int first = Enumerable.Range(1, 30).First(i => Vis.Nodes.ContainsKey("Node" + i));
+        Assert.Equal(0, Vis.Nodes["Node" + first].RingIndex);
 
         // The duplicate check rests on == matching a link in either direction.
         Node a = new Node("a"), b = new Node("b"), c = new Node("c");
