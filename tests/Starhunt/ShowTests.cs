@@ -80,6 +80,21 @@ public class ShowTests
         AppCode.GamestateManager.SwitchGamestate("Menu");
         Assert.Same(level, AppCode.GamestateManager.ActualGamestate);
         Assert.Contains("Couldn't change Gamestate", TestEngine.Log());
+
+        // A decimal in the settings reads with its point wherever the program runs.
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            File.WriteAllText("decimal.xml", "<Settings><Display><gamma>1.5</gamma></Display></Settings>");
+            Settings settings = new Settings();
+            settings.Load("decimal.xml");
+            Assert.Equal(1.5f, settings["Display"]["gamma"]);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -16,8 +16,8 @@ namespace Starhunt.BaseCode
             mScreenQuad = new RXFSQuad();
             int width = RXCore.RXDevice.PresentationParameters.BackBufferWidth;
             int height = RXCore.RXDevice.PresentationParameters.BackBufferHeight;
-            // Render target matching the back buffer size.
-            mScreenBuffer = new Texture(RXCore.RXDevice, width, height, 0, Usage.RenderTarget, Format.D32, Pool.Default);
+            // Colour render target matching the back buffer size.
+            mScreenBuffer = new Texture(RXCore.RXDevice, width, height, 0, Usage.RenderTarget, Format.A8R8G8B8, Pool.Default);
         }
 
         /// <summary>

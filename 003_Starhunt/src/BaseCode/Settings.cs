@@ -79,13 +79,14 @@ namespace Starhunt.BaseCode
                         bool boolTemp;
            
                         
-                        // Parse order decides the type: "800" becomes int, "1.5" a float, "true" a
-                        // bool, anything else a string; callers cast with the matching type.
+                        // Parse order decides the type: "800" becomes int, "1.5" a float (with a
+                        // decimal point in any culture), "true" a bool, anything else a string;
+                        // callers cast with the matching type.
                         if (Int32.TryParse(part.InnerText, out intTemp))
                         {
                             returnValue.Add(part.Name, intTemp);
                         }
-                        else if (float.TryParse(part.InnerText, out floatTemp))
+                        else if (float.TryParse(part.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out floatTemp))
                         {
                             returnValue.Add(part.Name, floatTemp);
                         }

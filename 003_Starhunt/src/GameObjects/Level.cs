@@ -169,7 +169,9 @@ namespace Starhunt.GameObjects {
             // Pressing P writes the offscreen scene image, taken before depth of field, fonts and
             // fires, to save.jpg and overwrites any earlier file.
             if (RXCore.Input.KeyGotPressed(Microsoft.DirectX.DirectInput.Key.P)) {
-                SurfaceLoader.Save("save.jpg", ImageFileFormat.Jpg, mRenderTarget.GetSurfaceLevel(0));
+                Surface scene = mRenderTarget.GetSurfaceLevel(0);
+                SurfaceLoader.Save("save.jpg", ImageFileFormat.Jpg, scene);
+                scene.Dispose();
             }
         }
         public void OnEnter() {

@@ -125,12 +125,13 @@ namespace Starhunt.GameObjects
                     RXVector3 Vec2;
 
                     // Builds two vectors perpendicular to the view direction to span the plane the
-                    // star is placed on; when Z is 0 fixed axes are used.
+                    // star is placed on; when Z is 0 the Z axis is one of them.
                     if (viewVector.Z == 0)
                     {
 
-                        Vec1 = new RXVector3(1, 0, 0);
-                        Vec2 = new RXVector3(0, 1, 0);
+                        Vec1 = new RXVector3(0, 0, 1);
+                        Vec2 = RXVector3.Cross(Vec1, viewVector);
+                        Vec2.Normalize();
                     }
                     else
                     {
