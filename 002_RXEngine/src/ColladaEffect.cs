@@ -27,21 +27,20 @@ namespace RXEngine
 
         public void SetValues(XmlNode xmlNode, XmlNamespaceManager nsmgr)
         {
-            // Colour text must have four space-separated numbers; fewer throws. Each value is cut
-            // to a byte, so 0..1 colours become 0 or 1.
+            // Colour text must have four space-separated numbers from 0 to 1; fewer throws. Each
+            // value is scaled to a byte from 0 to 255.
             XmlNode colorNode;
             colorNode = xmlNode.SelectSingleNode("colladans:color", nsmgr);
             if (colorNode != null)
             {
                 string[] rgba = colorNode.InnerText.Split(' ');
                 // en-US culture makes the decimal point parse the same on any system locale.
-                byte r = (byte)float.Parse(rgba[0], new CultureInfo("en-US"));
-                byte g = (byte)float.Parse(rgba[1], new CultureInfo("en-US"));
-                byte b = (byte)float.Parse(rgba[2], new CultureInfo("en-US"));
-                byte a = (byte)float.Parse(rgba[3], new CultureInfo("en-US"));
-                // FromArgb takes alpha first, so the values are passed in r, g, b, a order as
-                // alpha, red, green, blue.
-                color = System.Drawing.Color.FromArgb(r, g, b, a);
+                byte r = (byte)(float.Parse(rgba[0], new CultureInfo("en-US")) * 255);
+                byte g = (byte)(float.Parse(rgba[1], new CultureInfo("en-US")) * 255);
+                byte b = (byte)(float.Parse(rgba[2], new CultureInfo("en-US")) * 255);
+                byte a = (byte)(float.Parse(rgba[3], new CultureInfo("en-US")) * 255);
+                // FromArgb takes alpha first.
+                color = System.Drawing.Color.FromArgb(a, r, g, b);
             }
 
             XmlNode textureNode;

@@ -94,8 +94,8 @@ namespace RXEngine
         /// </summary>
         public static Vector4 ToDXVector4(RXColor c)
         {
-            // Channels are divided by 256, so a channel of 255 maps to about 0.996 and not 1.
-            return new Vector4(c.r / 256f, c.g / 256f, c.b / 256f, c.a / 256f);
+            // Channels are divided by 255, so a channel of 255 maps to 1.
+            return new Vector4(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
 
         /// <summary>

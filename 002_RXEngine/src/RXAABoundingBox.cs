@@ -146,19 +146,19 @@ namespace RXEngine
             RXVector3 _centerDist = mCenter - box.Center;
             
             // check x-axis
-            if (System.Math.Abs(mCenter.X - box.Center.X) + mExtend.X < box.Extend.X)
+            if (System.Math.Abs(mCenter.X - box.Center.X) + box.Extend.X < mExtend.X)
                 intersect++;
             else if (System.Math.Abs(_centerDist.X) < (mExtend.X + box.Extend.X))
                 inside++;
             
             // check y-axis
-            if ((System.Math.Abs(_centerDist.Y) + mExtend.Y) < box.Extend.Y)
+            if ((System.Math.Abs(_centerDist.Y) + box.Extend.Y) < mExtend.Y)
                 intersect++;
             else if (System.Math.Abs(mCenter.Y - box.Center.Y) < (mExtend.Y + box.Extend.Y))
                 inside++;
 
             // check z-axis
-            if ((System.Math.Abs(_centerDist.Z) + mExtend.Z) < box.Extend.Z)
+            if ((System.Math.Abs(_centerDist.Z) + box.Extend.Z) < mExtend.Z)
                 intersect++;
             else if (System.Math.Abs(mCenter.Z - box.Center.Z) < mExtend.Z + box.Extend.Z)
                 inside++;
@@ -174,8 +174,8 @@ namespace RXEngine
 
         /// <summary>
         /// Same per-axis rule as ContainsAABox, with the sphere taken as a cube of half-size
-        /// radius. Example: centres 3 apart on X, Extend.X 1 and radius 5 gives 3+1 &lt; 5, so that
-        /// axis counts as within.
+        /// radius. Example: centres 3 apart on X, Extend.X 10 and radius 5 gives 3+5 &lt; 10, so
+        /// that axis counts as within.
         /// </summary>
         public RXIntersection ContainsBSphere(RXVector3 pos, float radius)
         {
@@ -184,20 +184,20 @@ namespace RXEngine
 
             RXVector3 _centerDist = mCenter - pos;
             // check x-axis
-            if (System.Math.Abs(_centerDist.X) + mExtend.X < radius)
+            if (System.Math.Abs(_centerDist.X) + radius < mExtend.X)
                 intersect++;
             else if (System.Math.Abs(_centerDist.X) < mExtend.X + radius)
                 inside++;
 
 
             // check y-axis
-            if (System.Math.Abs(_centerDist.Y) + mExtend.Y < radius)
+            if (System.Math.Abs(_centerDist.Y) + radius < mExtend.Y)
                 intersect++;
             else if (System.Math.Abs(_centerDist.Y) < mExtend.Y + radius)
                 inside++;
 
             // check z-axis
-            if (System.Math.Abs(_centerDist.Z) + mExtend.Z < radius)
+            if (System.Math.Abs(_centerDist.Z) + radius < mExtend.Z)
                 intersect++;
             else if (System.Math.Abs(_centerDist.Z) < mExtend.Z + radius)
                 inside++;

@@ -75,7 +75,8 @@ namespace RXEngine {
                 }
                 
                 /// <summary>
-                /// The thread flag is only stored here. The default is false.
+                /// With the thread flag set, the queue runs the action on a thread of its own. The
+                /// default is false.
                 /// </summary>
                 public RXAction(RXActionDelegate action, bool thread) {
                         mTime = RXCore.Timer.CurrentSeconds;

@@ -28,10 +28,14 @@ namespace RXEngine
             {
                 RXAction action = mQueue[0];
                 mQueue.RemoveAt(0);
-              // Actions flagged as Thread are dequeued but never run here.
+              // Actions flagged as Thread run on a thread of their own.
               if (!action.Thread)
                 {
                     action.Action(action.Param);
+                }
+                else
+                {
+                    new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(action.Action)).Start(action.Param);
                 }
             }
         }

@@ -117,6 +117,8 @@ namespace RXEngine
                     // the array is indexed 0 and 1, so the group must have at least two adapters.
                     PresentParameters[] presentParams = null;
                     Caps device_caps = Manager.GetDeviceCaps(0, DeviceType.Hardware);
+                    if (device_caps.NumberOfAdaptersInGroup < 2)
+                        throw new DirectXException("Stereo needs a graphics card with two heads.");
                     presentParams = new PresentParameters[device_caps.NumberOfAdaptersInGroup];
                     presentParams[0] = new PresentParameters();
                     presentParams[1] = new PresentParameters();

@@ -106,6 +106,8 @@ namespace RXEngine
 			int nowTech = 0;
 			foreach (EffectHandle handle in mTechniquehandle)
 			{
+				// The handles are found as counted: the first technique, then each next valid one.
+				mTechniquehandle[nowTech] = (nowTech == 0) ? mEffect.GetTechnique(0) : mEffect.FindNextValidTechnique(mTechniquehandle[nowTech - 1]);
 				TechniqueDescription desc = mEffect.GetTechniqueDescription(mTechniquehandle[nowTech]);
 				mTechnique[nowTech] = desc.Name;
 				nowTech++;
@@ -146,6 +148,14 @@ namespace RXEngine
 					case "ViewPos":
 						mEffect.SetValue(mGlobalParams[key], DXMath.ToDXVector4(RXCore.Camera.ViewPos));
 						break; 
+					case "WorldInverseTranspose":
+						{
+							// From the world matrix set when this runs.
+							RXMatrix m = RXCore.World.Clone();
+							m.Invert();
+							mEffect.SetValue(mGlobalParams[key], DXMath.ToDXMatrix(RXMatrix.TransposeMatrix(m)));
+							break;
+						}
 					case "RenderTargetDimensions":
 						{
 							// GetRenderTarget hands back a surface reference. It is disposed here
@@ -187,7 +197,7 @@ namespace RXEngine
 			 try
 			 {
 				// The dispatch is on the exact runtime type, so subclasses and unlisted types are
-				// skipped silently. Exceptions only go to the console here, not to RXCore.Log.
+				// skipped silently. Exceptions are logged with the parameter's name.
 				Type t = ParamList[key].GetType();
 				if (t == typeof(Microsoft.DirectX.Direct3D.CubeTexture))
 				{
@@ -253,9 +263,8 @@ namespace RXEngine
 							EffectHandle Ambient = mEffect.GetParameter(e, "Ambient");
 							EffectHandle Radius = mEffect.GetParameter(e, "Radius");
 							mEffect.SetValue(Pos, DXMath.ToDXVector4(l[i].Position));
-							// Color channels are divided by 256, so 255 maps to about 0.996, not
-							// 1.0. Alpha is always 0.
-							mEffect.SetValue(DiffCol, new Vector4(l[i].Color.R/256.0f, l[i].Color.G/256.0f, l[i].Color.B/256.0f, 0));
+							// Color channels are divided by 255, so 255 maps to 1.0. Alpha is always 0.
+							mEffect.SetValue(DiffCol, new Vector4(l[i].Color.R/255.0f, l[i].Color.G/255.0f, l[i].Color.B/255.0f, 0));
 							mEffect.SetValue(Diffuse, l[i].Diffuse);
 							mEffect.SetValue(Ambient, l[i].Ambient);
 							mEffect.SetValue(Radius, l[i].Radius);
@@ -278,7 +287,7 @@ namespace RXEngine
 						EffectHandle Ambient = mEffect.GetParameter(e, "Ambient");
 						EffectHandle Radius = mEffect.GetParameter(e, "Radius");
 						mEffect.SetValue(Pos, DXMath.ToDXVector4(l[i].Position));
-						mEffect.SetValue(DiffCol, new Vector4(l[i].Color.R / 256.0f, l[i].Color.G / 256.0f, l[i].Color.B / 256.0f, 0));
+						mEffect.SetValue(DiffCol, new Vector4(l[i].Color.R / 255.0f, l[i].Color.G / 255.0f, l[i].Color.B / 255.0f, 0));
 						mEffect.SetValue(Diffuse, l[i].Diffuse);
 						mEffect.SetValue(Ambient, l[i].Ambient);
 						mEffect.SetValue(Radius, l[i].Radius);
@@ -297,7 +306,7 @@ namespace RXEngine
 			 }
 			 catch( Exception ex)
 			 {
-				 Console.WriteLine(ex.Message);
+				 RXCore.Log.WriteLine("Param set Error!" + ex.Message + key);
 			 }
 			}
 			//------------------system param below---------------

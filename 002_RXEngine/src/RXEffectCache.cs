@@ -47,6 +47,10 @@ namespace RXEngine
 
         public void Clear()
         {
+            foreach (Microsoft.DirectX.Direct3D.Effect eff in Cache.Values)
+            {
+                eff.Dispose();
+            }
             Cache.Clear();
         }
     }

@@ -105,14 +105,13 @@ namespace RXEngine {
         /// <param name="Param">time want to fade</param>
         public void FadeIn(object Param) {
             // A fade-in starts only from Deactivated. The state changes before the type check, so
-            // a Param that is not a boxed float, such as an int or a double, leaves FadeIn set
-            // with the previous start and end times.
+            // a Param that is not a number leaves FadeIn set with the previous start and end times.
             if (mState != Fontstate.Deactivated) return;
             //Fade in상태로 만들어준다
             mState = Fontstate.FadeIn;
             //type검사
-            if (Param.GetType() != typeof(float)) return;
-            float fTime = (float)Param;
+            if (!(Param is float || Param is double || Param is int)) return;
+            float fTime = System.Convert.ToSingle(Param);
             mStartTime = (float)RXCore.Timer.CurrentSeconds;
             mEndTime = (float)RXCore.Timer.CurrentSeconds + fTime;
         }
@@ -127,8 +126,8 @@ namespace RXEngine {
             //Fade out상태로 만들어준다
             mState = Fontstate.FadeOut;
             //type검사
-            if (Param.GetType() != (typeof(float))) return;
-            float fTime = (float)Param;
+            if (!(Param is float || Param is double || Param is int)) return;
+            float fTime = System.Convert.ToSingle(Param);
             mStartTime = (float)RXCore.Timer.CurrentSeconds;
             mEndTime = (float)RXCore.Timer.CurrentSeconds + fTime;
         }
@@ -167,8 +166,9 @@ namespace RXEngine {
         /// </summary>
         public void Dispose() {
             //폰트랑 스프라이트의 메모리를 해제한다
-            mFont.Dispose();
-            mSprite.Dispose();
+            // Both stay null when the font was made before the device.
+            if (mFont != null) mFont.Dispose();
+            if (mSprite != null) mSprite.Dispose();
         }
         #endregion
 
@@ -179,9 +179,8 @@ namespace RXEngine {
         }
         public Color Color {
             get { return mColor; }
-            // The setter always stores alpha 0; only Update during a fade raises it again, so a
-            // color set while Activated stays invisible.
-            set { mColor = Color.FromArgb(0, value); }
+            // The setter keeps the current alpha, so a color set while Activated stays visible.
+            set { mColor = Color.FromArgb(mColor.A, value); }
         }
         public RXVector2 Position {
             get { return mPos; }

@@ -204,28 +204,26 @@ namespace RXEngine {
                 }
                 
                 /// <summary>
-                /// These checks assume the arrays are set. A null positions, normals, tangents,
-                /// texcoords or indices array throws here, while the skin check tests for null
-                /// instead.
+                /// An array that is not set counts as empty, so its stream is skipped.
                 /// </summary>
                 private bool HasPositions() {
-                        return mPositions.Length > 0;
+                        return mPositions != null && mPositions.Length > 0;
                 }
                 
                 private bool HasNormals() {
-                        return mNormals.Length > 0;
+                        return mNormals != null && mNormals.Length > 0;
                 }
                 
                 private bool HasTangents() {
-                        return mTangents.Length > 0;
+                        return mTangents != null && mTangents.Length > 0;
                 }
                 
                 private bool HasTexCoords() {
-                        return mTexCoords.Length > 0;
+                        return mTexCoords != null && mTexCoords.Length > 0;
                 }
                 
                 private bool HasIndices() {
-                        return mIndices.Length > 0;
+                        return mIndices != null && mIndices.Length > 0;
                 }
                 
                 private bool HasSkin() {

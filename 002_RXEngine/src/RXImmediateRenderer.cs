@@ -69,18 +69,17 @@ namespace RXEngine
         #region Render
 
         /// <summary>
-        /// With no device the vertex lists are not created, so AddVertex then relies on lists from
-        /// an earlier Begin.
+        /// The vertex lists are made even with no device, so AddVertex always has a fresh batch.
         /// </summary>
         public void Begin(RXPrimitveType type)
         {
-            if(RXCore.RXDevice == null)
-                return;
-
             mType = type;
             // New lists per batch; vertices from a previous batch are dropped.
             mPositions = new List<RXPosition>();
             mColors = new List<RXColor>();
+            if(RXCore.RXDevice == null)
+                return;
+
             bool lighting = RXCore.RXDevice.RenderState.Lighting;
             // Lighting is off so vertex colors show unshaded. End switches it back on regardless
             // of its earlier state.

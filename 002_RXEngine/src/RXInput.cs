@@ -126,9 +126,23 @@ namespace RXEngine
 					mOldGamepadStates[ i ] = mGamepadStates[ i ];
 
 					// Game pads must be polled before their state is read, or CurrentJoystickState
-					// returns stale data.
-					mGamepads[ i ].Poll();
-					mGamepadStates[ i ] = GetGamepadState( mGamepads[ i ].CurrentJoystickState );
+					// returns stale data. An unplugged pad keeps its last state and is acquired
+					// again once it is back.
+					try
+					{
+						mGamepads[ i ].Poll();
+						mGamepadStates[ i ] = GetGamepadState( mGamepads[ i ].CurrentJoystickState );
+					}
+					catch( Microsoft.DirectX.DirectXException )
+					{
+						try
+						{
+							mGamepads[ i ].Acquire();
+						}
+						catch( Microsoft.DirectX.DirectXException )
+						{
+						}
+					}
 				}
 			}
 		}

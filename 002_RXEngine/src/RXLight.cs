@@ -109,10 +109,9 @@ namespace RXEngine
         /// <param name="Param">light path inherited with RXLightPath</param>
         public void SetPath(object Param)
         {
-            // Only an object whose runtime type is exactly RXLightPath is stored; any other
-            // object, a subclass included, is ignored and the previous path kept. Param must not
-            // be null, since GetType is called on it.
-            if (Param.GetType() != typeof(RXLightPath)) return;
+            // Only an RXLightPath, or an object of a class derived from it, is stored; any other
+            // object is ignored and the previous path kept.
+            if (!(Param is RXLightPath)) return;
             mPath = (RXLightPath)Param;
         }
 

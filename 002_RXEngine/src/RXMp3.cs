@@ -56,7 +56,7 @@ namespace RXEngine
 
       /// <summary>
       /// Maps 0..1 onto a logarithmic MCI volume. For example, 0.5 gives -ln(0.5)/2, about 0.35, so
-      /// the result is 346. 1.0 is clamped to 0.01, giving about 2302.
+      /// the result is 346. Values from about 0.865 up give 1000, the MCI's full volume.
       /// </summary>
       public void SetVolume(Object Param)
       {
@@ -71,7 +71,7 @@ namespace RXEngine
 
           vol = vol/2;
 
-          Int32 volFinal = (Int32)(vol*1000);
+          Int32 volFinal = Math.Min((Int32)(vol*1000), 1000);
           mciSendString(String.Format("setaudio {0} output volume to {1}", mAlias, volFinal), String.Empty, 0, IntPtr.Zero);
       }
 

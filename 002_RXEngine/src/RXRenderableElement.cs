@@ -24,19 +24,19 @@ namespace RXEngine
         public RXMesh Mesh 
         {
             get { return mMesh; }
-            // Adds texture entries with Add, so setting a mesh a second time on the same element
-            // throws on the duplicate key. A null mesh throws here too.
+            // Texture entries are set by key, so a second mesh replaces those of the first. A null
+            // mesh throws here.
             set 
             { 
              mMesh = value;
                 if(mMesh.SurfaceTexture != "")
-                    mParamList.Add("SurfaceMap", RXCore.TextureCache[mMesh.SurfaceTexture]);
+                    mParamList["SurfaceMap"] = RXCore.TextureCache[mMesh.SurfaceTexture];
                 if(mMesh.NormalTexture != "")
-                    mParamList.Add("NormalMap", RXCore.TextureCache[mMesh.NormalTexture]);
+                    mParamList["NormalMap"] = RXCore.TextureCache[mMesh.NormalTexture];
                 // The diffuse map is always requested, unlike the surface and normal maps.
-                mParamList.Add("DiffuseMap", RXCore.TextureCache[mMesh.DiffuseTexture]);
+                mParamList["DiffuseMap"] = RXCore.TextureCache[mMesh.DiffuseTexture];
                 if (mMesh.NumberOfAnimations > 0)
-                    mParamList.Add("SkinnedMatrices", mMesh.GetBoneMatrices(World));
+                    mParamList["SkinnedMatrices"] = mMesh.GetBoneMatrices(World);
                 // Bounds are copied so that moving this entity does not alter the cached mesh.
                 mBBox = new RXAABoundingBox(mMesh.BoundingBox);
                 mBShere = new RXBoundingSphere(mMesh.BoundingSphere);

@@ -20,12 +20,11 @@ namespace RXEngine
             // joined by straight segments.
             if(splinePoints.Count > 2 && t != 0)
             {
-                mPoints = splinePoints;
+                mPoints = new List<RXVector2>(splinePoints);
                 RXVector2 first = mPoints[0] + (mPoints[0] - mPoints[1]);
                 // Extra point past the end, e.g. ends (1,0),(2,0) give (3,0).
                 RXVector2 last = mPoints[mPoints.Count-1] + (mPoints[mPoints.Count-1] - mPoints[mPoints.Count-2]);
-                // These change the caller's list, which gains two points, so original point k
-                // becomes index k+1.
+                // The copy gains two points, so original point k becomes index k+1.
                 mPoints.Add(last);
                 mPoints.Insert(0, first);
                 // Tension to basis scale: t = 0.5 gives mS = 0.25, t = 1 gives 0.

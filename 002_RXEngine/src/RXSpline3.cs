@@ -22,13 +22,12 @@ namespace RXEngine
         // t       : Open Width of spline (0..1)
         public RXSpline3(List<RXVector3> splinePoints, List<float> percent, float t)
         {
-            // The caller's list is changed in place: one mirrored control point is added at each
-            // end.
+            // A copy of the caller's list gets one mirrored control point at each end.
             if (splinePoints.Count > 2 && t != 0)
             {	// Normal 3D Spline.
                 // Copy Points, add Controlvektors in Start and End-Point.
                 // That is needet to fit exact trough Start and End.
-                mPoints = splinePoints;
+                mPoints = new List<RXVector3>(splinePoints);
 
                 // st is points[0] reflected away from points[1], so the curve starts exactly at
                 // the first real point.

@@ -53,6 +53,7 @@ namespace RXEngine {
                 /// </summary>
                 public bool CreateVertexDecl() {
                         Device device = RXCore.RXDevice;
+                        if(mVertexDecl != null) { mVertexDecl.Dispose(); }
                         mVertexDecl = mVertexDescription.CreateDeclaration();
                         if(mVertexDecl == null) { return false; }
                         return true;
@@ -120,6 +121,7 @@ namespace RXEngine {
 
                 public void Dispose() {
                         mVertexBuffer.Dispose();
+                        if(mVertexDecl != null) { mVertexDecl.Dispose(); }
                 }
         }
 }

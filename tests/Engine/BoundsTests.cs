@@ -41,9 +41,13 @@ namespace Tests.Engine
             Assert.NotEqual(RXIntersection.Outside, big.ContainsAABox(Box(10.5f, 0, 0, 1)));
             Assert.Equal(RXIntersection.Outside, big.ContainsAABox(Box(12, 0, 0, 1)));
             Assert.Equal(RXIntersection.Outside, big.ContainsAABox(Box(0, 0, -11.5f, 1)));
+            // Inside means the given box or sphere lies within this box.
+            Assert.Equal(RXIntersection.Inside, big.ContainsAABox(Box(0, 0, 0, 1)));
+            Assert.Equal(RXIntersection.Intersect, Box(0, 0, 0, 1).ContainsAABox(big));
 
             RXAABoundingBox unit = Box(0, 0, 0, 1);
-            Assert.Equal(RXIntersection.Inside, unit.ContainsBSphere(new RXVector3(3, 0, 0), 5));
+            Assert.Equal(RXIntersection.Inside, big.ContainsBSphere(new RXVector3(3, 0, 0), 5));
+            Assert.Equal(RXIntersection.Intersect, unit.ContainsBSphere(new RXVector3(3, 0, 0), 5));
             Assert.Equal(RXIntersection.Intersect, unit.ContainsBSphere(new RXVector3(2, 0, 0), 1.5f));
             Assert.Equal(RXIntersection.Outside, unit.ContainsBSphere(new RXVector3(3, 0, 0), 1.5f));
             Assert.Equal(RXIntersection.Outside, unit.ContainsBSphere(new RXVector3(0, -3, 0), 1.5f));

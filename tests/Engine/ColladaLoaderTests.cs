@@ -1,6 +1,8 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using Microsoft.DirectX.Direct3D;
 using RXEngine;
 using Xunit;
@@ -66,9 +68,19 @@ public class ColladaLoaderTests
 
         RXEffect effect = EngineProbe.LoadEffect("standard.fx", "standard.fx");
         int drawn = EngineProbe.Drawn(PrimitiveType.TriangleList);
-        Entity(mesh).Render();
+        RXStandartEntity entity = Entity(mesh);
+        // A mesh set again replaces its texture entries.
+        entity.Mesh = mesh;
+        entity.Render();
         Assert.Equal(drawn + 12, EngineProbe.Drawn(PrimitiveType.TriangleList));
         Assert.Same(RXCore.TextureCache["cube.tga"], EngineProbe.Value(effect, "DiffuseMap"));
+
+        // An effect's colour is RGBA from 0 to 1.
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml("<specular xmlns='http://www.collada.org/2005/11/COLLADASchema'><color>0.2 0.4 0.6 0.8</color></specular>");
+        XmlNamespaceManager nsmgr = new XmlNamespaceManager(doc.NameTable);
+        nsmgr.AddNamespace("colladans", "http://www.collada.org/2005/11/COLLADASchema");
+        Assert.Equal(Color.FromArgb(204, 51, 102, 153), new ColladaEffectProp(doc.DocumentElement, nsmgr).color);
     }
 
     [Fact]

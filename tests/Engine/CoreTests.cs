@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
@@ -41,22 +42,27 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void QueueFiresOnePerUpdateInTimeOrderAndDropsThreadActions()
+        public void QueueFiresOnePerUpdateInTimeOrderAndThreadActionsOnTheirOwnThread()
         {
             EngineProbe.StartWith();
             RXActionQueue queue = new RXActionQueue();
             string fired = "";
             RXAction.RXActionDelegate record = delegate(object p) { fired += (string)p; };
+            int thread = Thread.CurrentThread.ManagedThreadId;
+            ManualResetEvent ran = new ManualResetEvent(false);
+            RXAction.RXActionDelegate elsewhere = delegate(object p) { thread = Thread.CurrentThread.ManagedThreadId; ran.Set(); };
 
             // The timer stands at 0, so every action at or before 0 is due.
             queue.Add(new RXAction(record, "a", 0.0));
             queue.Add(new RXAction(record, "late", 1000000.0));
-            queue.Add(new RXAction(record, "t", -2.0, true));
+            queue.Add(new RXAction(elsewhere, "t", -2.0, true));
             queue.Add(new RXAction(record, "b", -1.0));
             queue.Add(new RXAction(record, "c", -1.0));
 
             queue.Update();
             Assert.Equal("", fired);
+            Assert.True(ran.WaitOne(5000));
+            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, thread);
             queue.Update();
             Assert.Equal("b", fired);
             queue.Update();
@@ -68,6 +74,33 @@ namespace Tests.Engine
             queue.Add(new RXAction(record, "x"));
             queue.Update();
             Assert.Equal("bcax", fired);
+        }
+
+        [Fact]
+        public void StereoOnAGroupOfOneAdapterFailsWithAMessage()
+        {
+            EngineProbe.StartWith();
+            Form window = (Form)RXCore.Input.Parent;
+            TestEngine.EnterNewFolder(TestEngine.Data(""));
+            RXCore core = new RXCore(window, window, false, 640, 480, true, false, false);
+            // The message box is closed as soon as it shows.
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+            closer.Interval = 100;
+            closer.Tick += delegate
+            {
+                foreach (Form f in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
+                    if (f != window)
+                        f.Close();
+            };
+            closer.Start();
+            try
+            {
+                Assert.False(core.InitializeGraphics());
+            }
+            finally
+            {
+                closer.Dispose();
+            }
         }
 
         [Fact]

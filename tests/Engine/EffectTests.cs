@@ -38,7 +38,11 @@ public class EffectTests
         Assert.Equal(DXMath.ToDXMatrix(RXCore.Camera.View), EngineProbe.Value(effect, "View"));
         Assert.Equal(new Vector4(4, 5, 6, 1), EngineProbe.Value(effect, "ViewPos"));
         Assert.Equal(new Vector4(640, 480, 0, 0), EngineProbe.Value(effect, "RenderTargetDimensions"));
+        // The world's inverse transpose: the inverse translation in the fourth column.
+        Matrix wit = (Matrix)EngineProbe.Value(effect, "WorldIT");
+        Assert.Equal(new float[] { -1, -2, -3, 0 }, new float[] { wit.M14, wit.M24, wit.M34, wit.M41 });
         Assert.Equal("Main", EngineProbe.Field<Effect>(effect, "mEffect").Technique.Path);
+        Assert.Equal(new string[] { "Main", "Simple" }, EngineProbe.Field<string[]>(effect, "mTechnique"));
     }
 
     [Fact]
@@ -72,7 +76,7 @@ public class EffectTests
         effect.SetParam("Direction", new RXVector2(5, 6));
         effect.SetParam("World", bone);
         effect.SetParam("WorldViewProjection", bone);
-        Assert.Equal(new Vector4(0.5f, 0.25f, 0, 255 / 256f), EngineProbe.Value(effect, "Color"));
+        Assert.Equal(new Vector4(128 / 255f, 64 / 255f, 0, 1), EngineProbe.Value(effect, "Color"));
         Assert.Equal(true, EngineProbe.Value(effect, "Glow"));
         Assert.Equal(new Vector4(5, 6, 0, 1), EngineProbe.Value(effect, "Direction"));
         Assert.Equal(DXMath.ToDXMatrix(bone), EngineProbe.Value(effect, "World"));

@@ -27,6 +27,9 @@ public class FontTests
         timer.Update();
         font.Update();
         Assert.Equal(255, font.Color.A);
+        // A colour set while the text shows keeps it showing.
+        font.Color = Color.Red;
+        Assert.Equal(Color.FromArgb(255, Color.Red), font.Color);
         // The centred path measures the text (the stand-in font keeps nothing it draws).
         font.Render();
 

@@ -141,7 +141,7 @@ namespace Tests.Engine
             Assert.Equal(new float[] { 0, 0, 1, 6 }, new float[] { rows[5].X, rows[5].Y, rows[5].Z, rows[5].W });
 
             Vector4 c = DXMath.ToDXVector4(new RXColor(255, 128, 0));
-            Assert.Equal(new float[] { 255 / 256f, 0.5f, 0, 255 / 256f }, new float[] { c.X, c.Y, c.Z, c.W });
+            Assert.Equal(new float[] { 1, 128 / 255f, 0, 1 }, new float[] { c.X, c.Y, c.Z, c.W });
             Vector4 v2 = DXMath.ToDXVector4(new RXVector2(1, 2));
             Assert.Equal(new float[] { 1, 2, 0, 1 }, new float[] { v2.X, v2.Y, v2.Z, v2.W });
             Vector4 v3 = DXMath.ToDXVector4(new RXVector3(1, 2, 3));

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using RXEngine;
 using Xunit;
@@ -73,6 +74,19 @@ namespace Tests.Engine
             tree.RemoveLight(light);
             Assert.Empty(tree.Lights);
             Assert.Empty(far.Lights);
+
+            // A path of a class derived from RXLightPath moves the light too.
+            light.SetPath(new EndedPath(new RXSpline3(new List<RXVector3> { new RXVector3(0, 0, 0), new RXVector3(10, 20, 30) }, new List<float> { 0, 1 }, 0)));
+            light.Update();
+            MathTests.Eq(10, 20, 30, light.Position);
+        }
+
+        private class EndedPath : RXLightPath
+        {
+            public EndedPath(RXSpline3 spline)
+                : base(-1, 0, spline)
+            {
+            }
         }
     }
 }

@@ -47,6 +47,19 @@ public class RenderTests
         Assert.Equal(points + 2, EngineProbe.Drawn(PrimitiveType.PointList));
         Assert.Equal(lines + 1, EngineProbe.Drawn(PrimitiveType.LineList));
         Assert.True(RXCore.RXDevice.RenderState.ZBufferEnable);
+
+        // Without a device a helper draws nothing and keeps nothing.
+        System.Reflection.FieldInfo device = typeof(RXCore).GetField("mDevice", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object current = device.GetValue(null);
+        device.SetValue(null, null);
+        try
+        {
+            new RXImmediateRenderer().RenderCircle(new RXCircle(new RXVector3(0, 0, 0), 1), red);
+        }
+        finally
+        {
+            device.SetValue(null, current);
+        }
     }
 
     [Fact]
@@ -127,9 +140,6 @@ public class RenderTests
 
         RXGeometry strip = new RXGeometry(new RXMesh());
         strip.Positions = geometry.Positions;
-        strip.Normals = new RXVector3[0];
-        strip.Tangents = new RXVector4[0];
-        strip.TexCoords = new RXVector2[0];
         strip.Indices = new int[] { 0, 1, 2, 3, 4, 5 };
         strip.RenderIndexed = true;
         Assert.True(strip.Init(false));

@@ -21,7 +21,7 @@ public class SoundTests
         Assert.False(player.Stop());
 
         Assert.Equal("mci: setaudio RXMP3 output volume to 346\n", TestEngine.StandardError(() => player.SetVolume(0.5f)));
-        Assert.Equal("mci: setaudio RXMP3 output volume to 2302\n", TestEngine.StandardError(() => player.SetVolume(1.0f)));
+        Assert.Equal("mci: setaudio RXMP3 output volume to 1000\n", TestEngine.StandardError(() => player.SetVolume(1.0f)));
         Assert.Equal("", TestEngine.StandardError(() => player.SetVolume(0.5)));
 
         // A fade sets the volume of its elapsed part on each update, and the end volume once.
@@ -41,7 +41,7 @@ public class SoundTests
         string[] volumes = fade.Replace("mci: setaudio RXMP3 output volume to ", "").Trim().Split('\n');
         Assert.Equal(3, volumes.Length);
         Assert.InRange(int.Parse(volumes[0]), 1, 345);
-        Assert.Equal(new string[] { "2302", "0" }, new string[] { volumes[1], volumes[2] });
+        Assert.Equal(new string[] { "1000", "0" }, new string[] { volumes[1], volumes[2] });
     }
 
     [Fact]

@@ -4,6 +4,7 @@ float4x4 View : View;
 float4 ViewPos : ViewPos;
 float4 RenderTargetDimensions : RenderTargetDimensions;
 float4x4 World : World;
+float4x4 WorldIT : WorldInverseTranspose;
 float4x4 WorldViewProjection : WorldViewProjection;
 texture DiffuseMap : DiffuseMap;
 float4 Color : Color;
