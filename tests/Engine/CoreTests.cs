@@ -88,7 +88,7 @@ namespace Tests.Engine
             closer.Interval = 100;
             closer.Tick += delegate
             {
-                foreach (Form f in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                     if (f != window)
                         f.Close();
             };

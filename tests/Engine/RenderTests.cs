@@ -48,7 +48,7 @@ public class RenderTests
         Assert.Equal(lines + 1, EngineProbe.Drawn(PrimitiveType.LineList));
         Assert.True(RXCore.RXDevice.RenderState.ZBufferEnable);
 
-        // Without a device a helper draws nothing and keeps nothing.
+        // Without a device a helper still has its vertex lists, so it draws nothing and does not throw.
         System.Reflection.FieldInfo device = typeof(RXCore).GetField("mDevice", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
         object current = device.GetValue(null);
         device.SetValue(null, null);
