@@ -24,7 +24,7 @@ public class MainWindowTests : IDisposable
 
     public MainWindowTests()
     {
-        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "001_NodeVis"), "shader", "textures");
+        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "NodeVis"), "shader", "textures");
         mWindow = new MainWindow();
         mWindow.Show();
     }
@@ -41,7 +41,7 @@ public class MainWindowTests : IDisposable
 
     private static string Sample(string name)
     {
-        return Path.Combine(TestEngine.Root, "001_NodeVis", "samples", name);
+        return Path.Combine(TestEngine.Root, "NodeVis", "samples", name);
     }
 
     private T Find<T>(Func<T, bool> match) where T : Control

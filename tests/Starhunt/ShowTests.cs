@@ -15,14 +15,14 @@ using Starhunt.Gamestates;
 using Xunit;
 
 /// <summary>
-/// The show as AppCode starts it, in a working folder holding 003_Starhunt's data. The clock is
+/// The show as AppCode starts it, in a working folder holding Starhunt's data. The clock is
 /// set in RXTimer's fields, so 92 s of show take no 92 s of test.
 /// </summary>
 public class ShowTests
 {
     private static AppCode Start()
     {
-        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "003_Starhunt"),
+        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "Starhunt"),
             "settings.xml", "maps", "meshes", "shader", "texture", "music");
         AppCode app = new AppCode();
         Assert.True(app.Initialize());
@@ -363,7 +363,7 @@ public class ShowTests
     [Fact]
     public void ModelGroupPlacesAndMovesItsModelsAndStarfieldFollowsThePlayer()
     {
-        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "003_Starhunt"), "meshes", "shader", "texture");
+        TestEngine.EnterNewFolder(Path.Combine(TestEngine.Root, "Starhunt"), "meshes", "shader", "texture");
         Form window = new Form();
         window.ClientSize = new Size(800, 600);
         TestEngine.Start(window);
