@@ -46,11 +46,11 @@ namespace RXEngine
             // so the fourth column is dropped; n matrices give 3n entries.
             Vector4[] ret = new Vector4[matrices.Length * 3];
 
-            for (int interating = 0; interating < matrices.Length; interating++)
+            for (int i = 0; i < matrices.Length; i++)
             {
-                ret[interating * 3 + 0] = new Vector4(matrices[interating].M11, matrices[interating].M21, matrices[interating].M31, matrices[interating].M41);
-                ret[interating * 3 + 1] = new Vector4(matrices[interating].M12, matrices[interating].M22, matrices[interating].M32, matrices[interating].M42);
-                ret[interating * 3 + 2] = new Vector4(matrices[interating].M13, matrices[interating].M23, matrices[interating].M33, matrices[interating].M43);
+                ret[i * 3 + 0] = new Vector4(matrices[i].M11, matrices[i].M21, matrices[i].M31, matrices[i].M41);
+                ret[i * 3 + 1] = new Vector4(matrices[i].M12, matrices[i].M22, matrices[i].M32, matrices[i].M42);
+                ret[i * 3 + 2] = new Vector4(matrices[i].M13, matrices[i].M23, matrices[i].M33, matrices[i].M43);
             }
 
             return ret;

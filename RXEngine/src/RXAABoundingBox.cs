@@ -126,8 +126,7 @@ namespace RXEngine
             RXVector3[] cg = this.GeomCorners;
             for (int i = 0; i < 8; i++)
             {
-                RXVector3 tempVec3 = new RXVector3((RXVector3)(cg[i]));
-                xCorners[i] = tempVec3 * transform;
+                xCorners[i] = cg[i] * transform;
                 _maxSize = RXVector3.AbsMax(_maxSize, xCorners[i]);
             }
             this.Extend = _maxSize;
@@ -146,25 +145,25 @@ namespace RXEngine
             RXVector3 _centerDist = mCenter - box.Center;
             
             // check x-axis
-            if (System.Math.Abs(mCenter.X - box.Center.X) + box.Extend.X < mExtend.X)
-                intersect++;
-            else if (System.Math.Abs(_centerDist.X) < (mExtend.X + box.Extend.X))
+            if (System.Math.Abs(_centerDist.X) + box.Extend.X < mExtend.X)
                 inside++;
+            else if (System.Math.Abs(_centerDist.X) < (mExtend.X + box.Extend.X))
+                intersect++;
             
             // check y-axis
             if ((System.Math.Abs(_centerDist.Y) + box.Extend.Y) < mExtend.Y)
-                intersect++;
-            else if (System.Math.Abs(mCenter.Y - box.Center.Y) < (mExtend.Y + box.Extend.Y))
                 inside++;
+            else if (System.Math.Abs(_centerDist.Y) < (mExtend.Y + box.Extend.Y))
+                intersect++;
 
             // check z-axis
             if ((System.Math.Abs(_centerDist.Z) + box.Extend.Z) < mExtend.Z)
-                intersect++;
-            else if (System.Math.Abs(mCenter.Z - box.Center.Z) < mExtend.Z + box.Extend.Z)
                 inside++;
+            else if (System.Math.Abs(_centerDist.Z) < mExtend.Z + box.Extend.Z)
+                intersect++;
 
             // return results
-            if (intersect == 3)
+            if (inside == 3)
                 return RXIntersection.Inside;
             else if ((intersect + inside) == 3)
                 return RXIntersection.Intersect;
@@ -185,25 +184,25 @@ namespace RXEngine
             RXVector3 _centerDist = mCenter - pos;
             // check x-axis
             if (System.Math.Abs(_centerDist.X) + radius < mExtend.X)
-                intersect++;
-            else if (System.Math.Abs(_centerDist.X) < mExtend.X + radius)
                 inside++;
+            else if (System.Math.Abs(_centerDist.X) < mExtend.X + radius)
+                intersect++;
 
 
             // check y-axis
             if (System.Math.Abs(_centerDist.Y) + radius < mExtend.Y)
-                intersect++;
-            else if (System.Math.Abs(_centerDist.Y) < mExtend.Y + radius)
                 inside++;
+            else if (System.Math.Abs(_centerDist.Y) < mExtend.Y + radius)
+                intersect++;
 
             // check z-axis
             if (System.Math.Abs(_centerDist.Z) + radius < mExtend.Z)
-                intersect++;
-            else if (System.Math.Abs(_centerDist.Z) < mExtend.Z + radius)
                 inside++;
+            else if (System.Math.Abs(_centerDist.Z) < mExtend.Z + radius)
+                intersect++;
 
             // return results
-            if (intersect == 3)
+            if (inside == 3)
                 return RXIntersection.Inside;
             else if ((intersect + inside) == 3)
                 return RXIntersection.Intersect;

@@ -184,8 +184,7 @@ namespace RXEngine
 
                 // RXUpdate queues itself again each time it runs, so timer and input update once
                 // per queue pass.
-                RXAction mUpdate = new RXAction(this.RXUpdate);
-                mQueue.Add(mUpdate);
+                mQueue.Add(new RXAction(this.RXUpdate));
 
                 Log.WriteLine("DirectX Initialized");
 
@@ -219,8 +218,7 @@ namespace RXEngine
             mTimer.Update();
             mInput.Update();
 
-            RXAction mUpdate = new RXAction(this.RXUpdate);
-            mQueue.Add(mUpdate);
+            mQueue.Add(new RXAction(this.RXUpdate));
         }
 
         #region Properties

@@ -206,8 +206,8 @@ namespace RXEngine
 				}
 				else if (t == typeof(Texture))
 				{
-					Texture t2 = (Texture)ParamList[key];
-					mEffect.SetValue(mObjectParams[key], t2);
+					Texture texture = (Texture)ParamList[key];
+					mEffect.SetValue(mObjectParams[key], texture);
 				}
 				else if (t == typeof(RXMatrix))
 				{
@@ -216,8 +216,8 @@ namespace RXEngine
 				}
 				else if (t == typeof(RXVector2))
 				{
-					RXVector2 v4 = (RXVector2)ParamList[key];
-					mEffect.SetValue(mObjectParams[key], DXMath.ToDXVector4(v4));
+					RXVector2 v2 = (RXVector2)ParamList[key];
+					mEffect.SetValue(mObjectParams[key], DXMath.ToDXVector4(v2));
 				}
 				else if (t == typeof(RXVector3))
 				{
@@ -394,9 +394,9 @@ namespace RXEngine
 				}
 				else if (t == typeof(Texture))
 				{
-					Texture t2 = (Texture)value;
+					Texture texture = (Texture)value;
 
-					mEffect.SetValue(mObjectParams[param], t2);
+					mEffect.SetValue(mObjectParams[param], texture);
 				}
 
 				//Get Type is RXMatrix
@@ -408,8 +408,8 @@ namespace RXEngine
 				//Get Type is RXVector2
 				else if (t == typeof(RXVector2))
 				{
-					RXVector2 v4 = (RXVector2)value;
-					mEffect.SetValue(mObjectParams[param], DXMath.ToDXVector4(v4));
+					RXVector2 v2 = (RXVector2)value;
+					mEffect.SetValue(mObjectParams[param], DXMath.ToDXVector4(v2));
 				}
 				//Get Type is RXVector3
 				else if (t == typeof(RXVector3))

@@ -96,7 +96,7 @@ namespace RXEngine
             RXVector3[] corners = box.Corners;
 
             
-		    int total_in = 0;
+		    int iTotalIn = 0;
 
 		    // test all 8 corners against the 6 sides
 		    // if all points are behind 1 specified plane, the box
@@ -125,11 +125,11 @@ namespace RXEngine
 			    }
 
 			    // check if they were all on the right side of the plane
-			    total_in += iPtIn;
+			    iTotalIn += iPtIn;
 		    }
 
 		    // so if iTotalIn is 6, then all are inside the view
-		    if(total_in == 6)
+		    if(iTotalIn == 6)
 			    return RXIntersection.Inside;
 
 

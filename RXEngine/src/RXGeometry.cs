@@ -237,26 +237,26 @@ namespace RXEngine {
                 ///return>true if successful
                 ///summary>
                 public bool Init(bool Interleaved) {
-                        List<RXVertexDescription> List = new List<RXVertexDescription>();
+                        List<RXVertexDescription> vDescs = new List<RXVertexDescription>();
                         if(HasPositions()) {
                                 RXVertexBuffer vbpos = new RXVertexBuffer(
                                           RXPosition.GetVertexDescription(),mPositions.Length,typeof(RXVector3),Pool.Default);
                                 if(vbpos.Copy(mPositions) == false) { return false; }
-                                List.Add(RXPosition.GetVertexDescription());
+                                vDescs.Add(RXPosition.GetVertexDescription());
                                 mBuffers.Add(vbpos);
                         }
                         if(HasNormals()) {
                                 RXVertexBuffer vbnormal = new RXVertexBuffer(
                                           RXNormal.GetVertexDescription(),mNormals.Length,typeof(RXVector3),Pool.Default);
                                 if(vbnormal.Copy(mNormals) == false) { return false; }
-                                List.Add(RXNormal.GetVertexDescription());
+                                vDescs.Add(RXNormal.GetVertexDescription());
                                 mBuffers.Add(vbnormal);
                         }
                         if(HasTangents()) {
                                 RXVertexBuffer vbtangent = new RXVertexBuffer(
                                           RXTangent.GetVertexDescription(),mTangents.Length,typeof(RXVector4),Pool.Default);
                                 if(vbtangent.Copy(mTangents) == false) { return false; }
-                                List.Add(RXTangent.GetVertexDescription());
+                                vDescs.Add(RXTangent.GetVertexDescription());
                                 mBuffers.Add(vbtangent);
                         }
                         
@@ -264,26 +264,26 @@ namespace RXEngine {
                                 RXVertexBuffer vbtexcoord = new RXVertexBuffer(
                                           RXTexCoord2.GetVertexDescription(),mTexCoords.Length,typeof(RXVector2),Pool.Default);
                                 if(vbtexcoord.Copy(mTexCoords) == false) { return false; }
-                                List.Add(RXTexCoord2.GetVertexDescription());
+                                vDescs.Add(RXTexCoord2.GetVertexDescription());
                                 mBuffers.Add(vbtexcoord);
                         }
                         if(HasSkin()) {
                                 // Skin data is only tested through SkinIndices, so SkinWeights
                                 // must be set whenever SkinIndices is.
-                                RXVertexBuffer vbcomp = new RXVertexBuffer(
+                                RXVertexBuffer vbskinweight = new RXVertexBuffer(
                                           RXSkinWeight.GetVertexDescription(),mSkinWeights.Length,typeof(RXVector3),Pool.Default);
-                                if(vbcomp.Copy(mSkinWeights) == false) { return false; }
-                                List.Add(RXSkinWeight.GetVertexDescription());
-                                mBuffers.Add(vbcomp);
+                                if(vbskinweight.Copy(mSkinWeights) == false) { return false; }
+                                vDescs.Add(RXSkinWeight.GetVertexDescription());
+                                mBuffers.Add(vbskinweight);
                                 
-                                RXVertexBuffer vbcomp2 = new RXVertexBuffer(
+                                RXVertexBuffer vbskinindex = new RXVertexBuffer(
                                           RXSkinIndex.GetVertexDescription(),mSkinIndices.Length,typeof(RXVector3),Pool.Default);
-                                if(vbcomp2.Copy(mSkinIndices) == false) { return false; }
-                                List.Add(RXSkinIndex.GetVertexDescription());
-                                mBuffers.Add(vbcomp2);
+                                if(vbskinindex.Copy(mSkinIndices) == false) { return false; }
+                                vDescs.Add(RXSkinIndex.GetVertexDescription());
+                                mBuffers.Add(vbskinindex);
                         }
                         if(!InitIndices()) { return false; }
-                        mVertexDecl = RXVertexDescription.CreateMultiStreamDecl(List);
+                        mVertexDecl = RXVertexDescription.CreateMultiStreamDecl(vDescs);
                         if(mVertexDecl == null) { return false; }
                         return true;
                 }

@@ -80,7 +80,6 @@ namespace RXEngine
             if(RXCore.RXDevice == null)
                 return;
 
-            bool lighting = RXCore.RXDevice.RenderState.Lighting;
             // Lighting is off so vertex colors show unshaded. End switches it back on regardless
             // of its earlier state.
             RXCore.RXDevice.RenderState.Lighting = false;

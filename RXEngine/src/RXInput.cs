@@ -55,7 +55,7 @@ namespace RXEngine
 				DeviceInstance inst = ( DeviceInstance )( gamepadList.Current );
 				if( inst.DeviceType == DeviceType.Gamepad )
 				{
-					gamepads.Add( ( DeviceInstance )( gamepadList.Current ) );
+					gamepads.Add( inst );
 				}
 			}
 

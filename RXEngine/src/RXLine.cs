@@ -44,9 +44,9 @@ namespace RXEngine
 			dir.Normalize();
 			RXVector3 diff = Pos1 - sphere.Center;
 			float Diff = diff*diff;
-			float Radius = (float) Math.Pow(sphere.Radius,2);
+			float RadiusSq = (float) Math.Pow(sphere.Radius,2);
 			float DdotDiff = (float) Math.Pow(dir*diff,2);
-			float Test = Diff-Radius;
+			float Test = Diff-RadiusSq;
 			// Discriminant (d·m)² − (m·m − r²); non-negative means the infinite line reaches the
 			// sphere, even behind Pos1 or past Pos2.
 			DdotDiff-=Test;

@@ -58,10 +58,6 @@ namespace RXEngine
             // % 60 = 15. mNumOfAnims must be nonzero and no larger than each bone's
             // animationMatrices.
             int animFrame = (int)(RXCore.Timer.CurrentSeconds * mFramerate) % mNumOfAnims;
-            int i = 0;
-            
-
-            i++;
             // Parents must appear before their children in mBones, since a child reads the
             // parent's finalMatrix from this pass.
             foreach (RXBone bone in mBones)

@@ -15,23 +15,23 @@ namespace RXEngine
 
             get
             {  
-                RXMesh tex = null;
+                RXMesh mesh = null;
                 // A load that throws leaves the name uncached, and the failure is logged only as
                 // "Loading".
-                if(!Cache.TryGetValue(res, out tex))
+                if(!Cache.TryGetValue(res, out mesh))
                 {
                     RXCore.Log.Write("Loading :" + res + "... ");
-                    tex = LoadAsset(res);
+                    mesh = LoadAsset(res);
                     RXCore.Log.WriteLine("Successful");
-                    Cache.Add(res, tex);
+                    Cache.Add(res, mesh);
                 }
-                return tex;
+                return mesh;
             }
             // A name already in the cache keeps its first mesh, and the new value is dropped.
             set
             {
-                RXMesh tex = null;
-                if (!Cache.TryGetValue(res, out tex))
+                RXMesh mesh = null;
+                if (!Cache.TryGetValue(res, out mesh))
                 {
                     Cache.Add(res, value);
                 }

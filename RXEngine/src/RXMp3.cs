@@ -48,9 +48,8 @@ namespace RXEngine
         if( GetShortPathName( musicFile, shortPath, shortPath.Length ) > 0)
         {
             Int32 errorOpen = mciSendString(String.Format("open {0} type MPEGVideo alias {1}", shortPath.ToString(), mAlias), String.Empty, 0, IntPtr.Zero);
-            Int32 errorPlay = -1;
             if (errorOpen == 0)
-                errorPlay = mciSendString(String.Format("play {0} from 0", mAlias), String.Empty, 0, IntPtr.Zero);
+                mciSendString(String.Format("play {0} from 0", mAlias), String.Empty, 0, IntPtr.Zero);
         }
       }
 
@@ -146,10 +145,10 @@ namespace RXEngine
       /// </summary>
       public bool Stop()
       {
-          bool Play = false;
+          bool closed = false;
         if (mciSendString(String.Format("stop {0}", mAlias), String.Empty, 0, IntPtr.Zero) == 0)
-          Play = (mciSendString(String.Format("close {0}", mAlias), String.Empty, 0, IntPtr.Zero) == 0);
-        return Play;
+          closed = (mciSendString(String.Format("close {0}", mAlias), String.Empty, 0, IntPtr.Zero) == 0);
+        return closed;
       }
     }
 }

@@ -47,8 +47,6 @@ namespace RXEngine
             mcolorArray = new RXTexCoord4[6 * mNumOfPart];
             msizeArray = new RXTexCoord1[6 * mNumOfPart];
 
-            Random rnd = new Random(123);
-
             for (int i = 0; i < mNumOfPart; i++)
             {
 

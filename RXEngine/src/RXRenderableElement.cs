@@ -140,7 +140,7 @@ namespace RXEngine
                 else
                 {
                     numLights++;
-                    lightArray.Add((RXLight)light);
+                    lightArray.Add(light);
                 }
             }
 

@@ -30,7 +30,7 @@ namespace RXEngine
                 // Phantom end points mirror the first and last segments, so the curve passes
                 // through the real end points; for points 2 and 5 the front phantom is 2 + (2 - 5)
                 // = -1.
-                first = mPoints[0] + ((float)mPoints[0] - (float)mPoints[1]);
+                first = mPoints[0] + (mPoints[0] - mPoints[1]);
                 last = mPoints[mPoints.Count - 1] + (mPoints[mPoints.Count - 1] - mPoints[mPoints.Count - 2]);
                 mPoints.Add(last);
                 mPoints.Insert(0,first);
@@ -44,10 +44,9 @@ namespace RXEngine
                 // values are kept either way.
                 foreach (float pct in percent)
                 {
-                    float thisPct = (float)pct;
-                    if (thisPct < previous || thisPct > 1) 
+                    if (pct < previous || pct > 1) 
                         return;
-                    previous = thisPct;
+                    previous = pct;
                 }
 			}
 			else
@@ -58,10 +57,9 @@ namespace RXEngine
                 float previous = 0;
                 foreach (float pct in percent)
                 {
-                    float thisPct = (float)pct;
-                    if (thisPct < previous || thisPct > 1) 
+                    if (pct < previous || pct > 1) 
                         return;
-                    previous = thisPct;
+                    previous = pct;
                 }
 			}
         }
@@ -84,7 +82,7 @@ namespace RXEngine
                 float P = (u - mPercent[i]) / (mPercent[i + 1] - mPercent[i]);
 
                 // Index i + 1 is the real start point, because a phantom point sits at the front.
-                return (float)(mPoints[i] * CAR0(P) +
+                return (mPoints[i] * CAR0(P) +
                                 mPoints[i + 1] * CAR1(P) +
                                 mPoints[i + 2] * CAR2(P) +
                                 mPoints[i + 3] * CAR3(P));
@@ -97,7 +95,7 @@ namespace RXEngine
 
                 u = (u - mPercent[i]) / (mPercent[i + 1] - mPercent[i]);
 
-                return (float)(u * mPoints[i + 1] + (1 - u) * mPoints[i]);
+                return (u * mPoints[i + 1] + (1 - u) * mPoints[i]);
             }
         }
 

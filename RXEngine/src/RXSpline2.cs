@@ -36,11 +36,10 @@ namespace RXEngine
                 // fields already assigned.
                 foreach (float current in percent)
                 {
-                    float c = (float)current;
-                    if (c < prev || c > 1)
+                    if (current < prev || current > 1)
                         return;
 
-                    prev = c;
+                    prev = current;
                 }
             }
             else
@@ -52,11 +51,10 @@ namespace RXEngine
                 float prev = 0;
                 foreach (float current in percent)
                 {
-                    float c = (float)current;
-                    if (c < prev || c > 1)
+                    if (current < prev || current > 1)
                         return;
 
-                    prev = c;
+                    prev = current;
                 }
             }
         }

@@ -111,7 +111,7 @@ namespace RXEngine
 	/// </summary>
 	private float CAR0 ( float u )
 	{
-		return -mS * (float)System.Math.Pow(u, (float)3) + 2 * mS * (float)System.Math.Pow(u, 2) - mS * u;
+		return -mS * (float)System.Math.Pow(u, 3) + 2 * mS * (float)System.Math.Pow(u, 2) - mS * u;
 	}
 	private float CAR1 ( float u )
 	{

@@ -14,14 +14,14 @@ namespace RXEngine {
                 /// </summary>
                 public  Microsoft.DirectX.Direct3D.Texture this[string res] {
                         get {
-                                Microsoft.DirectX.Direct3D.Texture Return;
-                                 if(!Cache.TryGetValue(res,out Return)) {
+                                Microsoft.DirectX.Direct3D.Texture texture;
+                                 if(!Cache.TryGetValue(res,out texture)) {
                                         RXCore.Log.Write("Loading :" + res + "... ");
-                                        Return = LoadAsset(res);
+                                        texture = LoadAsset(res);
                                         RXCore.Log.WriteLine("Successful");
-                                        Cache.Add(res,Return);
+                                        Cache.Add(res,texture);
                                 }
-                                return Return;
+                                return texture;
                         }
                 }
                 

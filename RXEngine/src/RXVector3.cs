@@ -42,7 +42,7 @@ namespace RXEngine
 		/// </summary>
 		public float Length
 		{
-			get	{ return ( float )Math.Sqrt( ( float )( x * x + y * y + z * z ) ); }
+			get	{ return ( float )Math.Sqrt( x * x + y * y + z * z ); }
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace RXEngine
 		/// </summary>
 		public void Normalize()
 		{
-			float len = ( float )Math.Sqrt( ( float )( x * x + y * y + z * z ) );
+			float len = ( float )Math.Sqrt( x * x + y * y + z * z );
 			x /= len;
 			y /= len;
 			z /= len;
@@ -213,8 +213,7 @@ namespace RXEngine
 		/// <returns>The new position.</returns>
         public static RXVector3 Move3D(RXVector3 oldPoint, RXMatrix Orientation, RXVector3 Movement)
 		{
-            RXVector3 _movementWS = Movement * Orientation;
-			return oldPoint + _movementWS;
+			return oldPoint + Movement * Orientation;
 		}
 
 		/// <summary>

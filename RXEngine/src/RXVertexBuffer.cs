@@ -32,7 +32,6 @@ namespace RXEngine {
                         mVertexDecl = null;
                         mNumVertices = numVertices;
                         mVertexDescription = desc;
-                        int stride = desc.VertexSize;
                         mType = type;
                         Device device = RXCore.RXDevice;
                         mVertexBuffer = new VertexBuffer(mType,numVertices,device, Usage.Dynamic,VertexFormats.None, pool);
@@ -44,7 +43,7 @@ namespace RXEngine {
                         int offsetInBytes = 0;
                         // The stride comes from the vertex description, so it must match the size
                         // of the element type given in the constructor.
-                        device.SetStreamSource(streamNumber,mVertexBuffer,offsetInBytes,(int)mVertexDescription.VertexSize);
+                        device.SetStreamSource(streamNumber,mVertexBuffer,offsetInBytes,mVertexDescription.VertexSize);
                 }
                 
                 /// <summary>
@@ -52,7 +51,6 @@ namespace RXEngine {
                 /// description yields none.
                 /// </summary>
                 public bool CreateVertexDecl() {
-                        Device device = RXCore.RXDevice;
                         if(mVertexDecl != null) { mVertexDecl.Dispose(); }
                         mVertexDecl = mVertexDescription.CreateDeclaration();
                         if(mVertexDecl == null) { return false; }
@@ -86,7 +84,6 @@ namespace RXEngine {
                 /// type gives a negative count, which is still passed on.
                 /// </summary>
                 public void Render(PrimitiveType pt) {
-                        Device device = RXCore.RXDevice;
                         int numPrimitives = 0;
                         switch(pt) {
                                 case PrimitiveType.TriangleList:

@@ -68,9 +68,9 @@ namespace RXEngine
         {
             // With one description in stream 0 and offsets from 0, the multi-stream path gives the
             // same layout as a single stream.
-            List<RXVertexDescription> mVertexDescs = new List<RXVertexDescription>();
-	        mVertexDescs.Add(this);
-            return CreateMultiStreamDecl(mVertexDescs);
+            List<RXVertexDescription> descs = new List<RXVertexDescription>();
+	        descs.Add(this);
+            return CreateMultiStreamDecl(descs);
         }
 
         /// <summary>
@@ -86,10 +86,8 @@ namespace RXEngine
 	        // RXCore.RXDevice must already exist; the declaration is created on it.
 	        Device device = RXCore.RXDevice;
 	        List<VertexElement> list = new List<VertexElement>();
-	        int totalElementCount = 0;
 	        short offset = 0;
             Dictionary<DeclarationUsage, byte> usages = new Dictionary<DeclarationUsage, byte>();
-	        byte streamCount = 0; 
 
 	        //스트림을 순회하며
 	        for(short j = 0; j < streams.Count; j++)
@@ -106,7 +104,7 @@ namespace RXEngine
 		        //버텍스 스트림 안의 정보들을 뽑아 낸다.
                 for (int k = 0; k < stream.ComponentCount; k++)
 		        {                    
-                    VertexElement element = new VertexElement(); 
+                    VertexElement element;
 			        if (!interleaved)
 			        {
                         element = stream[k].SetVertexElement(j, offset);
@@ -122,16 +120,12 @@ namespace RXEngine
 				        usages.Add(element.DeclarationUsage, 0);
 			        }
 			        element.UsageIndex = usages[element.DeclarationUsage];
-			        streamCount++;
 			        usages[element.DeclarationUsage]++;
 			        
 			        //정점당 바이트 수만큼 오프셋을 늘린다. 
 			        offset += stream[k].Size;
 
                     list.Add(element);
-			        
-			        //카운터 증가
-			        totalElementCount++;
 		        }
 	        }
 

@@ -39,10 +39,10 @@ namespace RXEngine
                 }
                 if ((node.ChildNodes != null) && (node.ChildNodes.Count > 0))
                 {
-                    XmlNode node2 = GetChildNode(node, childName);
-                    if (node2 != null)
+                    XmlNode found = GetChildNode(node, childName);
+                    if (found != null)
                     {
-                        return node2;
+                        return found;
                     }
                 }
             }
@@ -53,13 +53,13 @@ namespace RXEngine
         {
             if ((node != null) && (node.Attributes != null))
             {
-                foreach (XmlNode node2 in node.Attributes)
+                foreach (XmlNode attribute in node.Attributes)
                 {
-                    if (node2.Name == attributeName)
+                    if (attribute.Name == attributeName)
                     {
                         // An attribute found with a null value and a missing attribute both come
                         // back as "".
-                        return ((node2.Value == null) ? "" : node2.Value);
+                        return ((attribute.Value == null) ? "" : attribute.Value);
                     }
                 }
             }
@@ -79,21 +79,17 @@ namespace RXEngine
         public static int GetXmlIntValue(XmlReader reader)
         {
             string attribute = reader.GetAttribute("value");
-            int num = 0;
             // A missing attribute gives null, which Convert.ToInt32 turns into 0 rather than
             // throwing.
-            num = Convert.ToInt32(attribute);
-            return num;
+            return Convert.ToInt32(attribute);
         }
 
         public static float GetXmlFloatValue(XmlReader reader)
         {
             string attribute = reader.GetAttribute("value");
-            float num = 0f;
             // Parses with the invariant culture, not mNumberFormat; a missing attribute also
             // yields 0.
-            num = Convert.ToSingle(attribute, NumberFormatInfo.InvariantInfo);
-            return num;
+            return Convert.ToSingle(attribute, NumberFormatInfo.InvariantInfo);
         }
 
         public static XmlNode GetChildNode(XmlNode rootNode, string childAttributeName, string childAttributeValue)
@@ -112,10 +108,10 @@ namespace RXEngine
                 }
                 if ((node.ChildNodes != null) && (node.ChildNodes.Count > 0))
                 {
-                    XmlNode node2 = GetChildNode(node, childAttributeName, childAttributeValue);
-                    if (node2 != null)
+                    XmlNode found = GetChildNode(node, childAttributeName, childAttributeValue);
+                    if (found != null)
                     {
-                        return node2;
+                        return found;
                     }
                 }
             }
