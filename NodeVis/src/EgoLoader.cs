@@ -77,7 +77,7 @@ namespace NodeVis
                         }
                         int index = rand.Next(colors.Count);
                         Color c = colors[index];
-                        RXColor rxc = new RXColor(c.R, colors[index].G, colors[index].B);
+                        RXColor rxc = new RXColor(c.R, c.G, c.B);
                         colors.RemoveAt(index);
                         categoryColors.Add(line[6], rxc);
                     }

@@ -271,13 +271,13 @@ namespace NodeVis
             }
 
             // Focus starts on the first surviving node numbered 51 or above, else from Node1 on.
-            int z = 51;
-            while (!mNodes.ContainsKey("Node" + z.ToString()))
+            int focus = 51;
+            while (!mNodes.ContainsKey("Node" + focus.ToString()))
             {
-                z = (z >= numNodes) ? 1 : z + 1;
+                focus = (focus >= numNodes) ? 1 : focus + 1;
             }
-            Visitor.SetFocusNode(mNodes["Node" + z.ToString()], mConnections, 0.3f, 1.0f, true);
-            mMainNode = mNodes["Node" + z.ToString()];
+            Visitor.SetFocusNode(mNodes["Node" + focus.ToString()], mConnections, 0.3f, 1.0f, true);
+            mMainNode = mNodes["Node" + focus.ToString()];
         }
 
         public void Resize(float width, float height)
@@ -340,9 +340,8 @@ namespace NodeVis
             Node searchNode = null;
             foreach (Node n in mNodes.Values)
             {
-                RXVector3 pos = n.RectPosition;
-                RXVector2 Pos = new RXVector2(pos.X, n.RectPosition.Y);
-                RXVector2 delta = vPointXY - Pos;
+                RXVector2 pos = new RXVector2(n.RectPosition.X, n.RectPosition.Y);
+                RXVector2 delta = vPointXY - pos;
                 // Hit radius is half the node's target size. The first node hit in dictionary
                 // order wins.
                 if (delta.Length < n.Size / 2)
@@ -384,9 +383,8 @@ namespace NodeVis
             Node searchNode = null;
             foreach (Node n in mNodes.Values)
             {
-                RXVector3 pos = n.RectPosition;
-                RXVector2 Pos = new RXVector2(pos.X, n.RectPosition.Y);
-                RXVector2 delta = vPointXY - Pos;
+                RXVector2 pos = new RXVector2(n.RectPosition.X, n.RectPosition.Y);
+                RXVector2 delta = vPointXY - pos;
                 if (delta.Length < n.Size / 2)
                 {
                     searchNode = n;
@@ -652,11 +650,10 @@ namespace NodeVis
 
                 int ringIndex = node.RingIndex + 1;
                 float radialSize = oldParentnode.NumChilds / (node.NumChilds - 1.0f);
-                float rSize = radialSize;
                 // Turns the angle into a fraction of a turn. The % 1 maps exactly 2π back to 0.
                 float radialPos = ((angle / ((float)Math.PI * 2))) % 1;
                 float size = mMinSize + ((float)(oldParentnode.NumChilds - 1)) / ((float)mMaxNodes) * mMaxSize;
-                oldParentnode.SetNewPos(ringIndex, rSize, radialPos, size, true);
+                oldParentnode.SetNewPos(ringIndex, radialSize, radialPos, size, true);
                 
                 if (oldParentnode.OldMainNode)
                 {
@@ -667,7 +664,7 @@ namespace NodeVis
 
                 // The remaining children are placed after the old parent, starting just past the
                 // end of its slot.
-                pos = rSize / 2;
+                pos = radialSize / 2;
                 SetRing(oldParentnode, null);
 
                 // The old parent was already placed above, so it is left out of the sibling
@@ -678,12 +675,11 @@ namespace NodeVis
                 {
                     ringIndex = node.RingIndex + 1;
                     radialSize = ((float)n.NumChilds) / (node.NumChilds - 1.0f);
-                    rSize = radialSize;
                     // % 1 keeps the position in [0, 1) as it moves past the top.
-                    float childRadialPos = (radialPos + rSize / 2 + pos) % 1;
+                    float childRadialPos = (radialPos + radialSize / 2 + pos) % 1;
 
                     size = mMinSize + ((float)(n.NumChilds - 1)) / ((float)mMaxNodes) * mMaxSize;
-                    n.SetNewPos(ringIndex, rSize, childRadialPos, size, false);
+                    n.SetNewPos(ringIndex, radialSize, childRadialPos, size, false);
 
                     if (n.OldMainNode)
                     {
@@ -692,7 +688,7 @@ namespace NodeVis
                         n.OldMainNode = false;
                     }
 
-                    pos += rSize;
+                    pos += radialSize;
                     SetRing(n, null);
                 }
             }
