@@ -126,16 +126,15 @@ namespace Starhunt
             // Rolling FPS over 20 frames: the counter wraps to 0 at 20, and 20 / (sum of frame
             // times) gives frames per second, e.g. 20 frames summing 0.5 s gives 40.
             mFPSCounter++;
-            if (mFPSCounter == 20)
+            if (mFPSCounter == mFPSArray.Length)
             {
                 mFPSCounter = 0;
                 mFPS = 0;
                 foreach (float deltaTime in mFPSArray)
                 {
-                    float temp = (float)deltaTime;
-                    mFPS += temp;
+                    mFPS += deltaTime;
                 }
-                mFPS = 20.0f / mFPS;
+                mFPS = mFPSArray.Length / mFPS;
                 mFPS = (float)Math.Round((double)mFPS);
             }
             // The store happens after the wrap, so slot 0 is written on the frame the average is

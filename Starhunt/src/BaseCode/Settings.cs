@@ -26,13 +26,6 @@ namespace Starhunt.BaseCode
 
         public void Load(string file)
         {
-            NumberFormatInfo nfi = null;
-
-            System.Globalization.CultureInfo ci =
-            System.Globalization.CultureInfo.InstalledUICulture;
-            nfi = (System.Globalization.NumberFormatInfo)ci.NumberFormat.Clone();
-            nfi.NumberDecimalSeparator = ".";
-
             XmlDocument doc = new XmlDocument();
             doc.Load(file);
             XmlNode root = doc.DocumentElement;

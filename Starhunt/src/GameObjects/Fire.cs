@@ -29,7 +29,7 @@ namespace Starhunt.GameObjects
             // Fixed seed, so every Fire gives the same random sequence and spawn pattern.
             mRandom = new Random(200);
 
-            mParticleSystem = new RXParticleSystem(250);
+            mParticleSystem = new RXParticleSystem(mParticles.Length);
             mParticleSystem.Init();
 
             for (int i = 0; i < mParticles.Length; i++)
@@ -257,13 +257,13 @@ namespace Starhunt.GameObjects
                 }
             }
 
-            int i2 = 0;
+            int i = 0;
             foreach (FireParticle p in mFireParticles)
             {
-                mParticles[i2].Postion = p.Pos;
-                mParticles[i2].Color = p.Color;
-                mParticles[i2].Size = p.Size;
-                i2++;
+                mParticles[i].Postion = p.Pos;
+                mParticles[i].Color = p.Color;
+                mParticles[i].Size = p.Size;
+                i++;
             }
             mParticleSystem.Particles = mParticles;
         }

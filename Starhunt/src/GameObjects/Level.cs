@@ -80,7 +80,7 @@ namespace Starhunt.GameObjects {
             RXCore.RXDevice.Clear(ClearFlags.Target | ClearFlags.ZBuffer, Color.Black, 1.0f, 0);
             // Holds focus and aperture, with 1.0 as the third component, for the depth shader.
             RXVector4 DOFParams = new RXVector4(mPlayer.Focus, mPlayer.Aperture, 1.0f);
-            Dictionary<string, object> Chief = new Dictionary<string, object>();
+            Dictionary<string, object> paramList = new Dictionary<string, object>();
             foreach (RXRenderableElement e in RenderObjects) {
                 foreach (string key in e.Mesh.Geometries.Keys) {
                     // Each geometry is drawn with its own offset applied before the entity's world
@@ -89,8 +89,8 @@ namespace Starhunt.GameObjects {
                     RXCore.EffectCache["depth.fx"].SetGlobalParam();
                     // Dictionary.Add throws on a duplicate key, so the Clear at the end of each
                     // geometry has to stay; otherwise the second geometry would fail here.
-                    Chief.Add("DOFParams", DOFParams);
-                    RXCore.EffectCache["depth.fx"].SetEffect(Chief);
+                    paramList.Add("DOFParams", DOFParams);
+                    RXCore.EffectCache["depth.fx"].SetEffect(paramList);
                     int passes = RXCore.EffectCache["depth.fx"].Begin(0);
                     for (int i = 0; i < passes; i++) {
                         RXCore.EffectCache["depth.fx"].BeginPass(i);
@@ -98,7 +98,7 @@ namespace Starhunt.GameObjects {
                         RXCore.EffectCache["depth.fx"].EndPass();
                     }
                     RXCore.EffectCache["depth.fx"].End();
-                    Chief.Clear();
+                    paramList.Clear();
                 }
             }
             Surface MainSurface = mRenderTarget.GetSurfaceLevel(0);
@@ -115,8 +115,8 @@ namespace Starhunt.GameObjects {
             // for the fires drawn afterwards.
             RXCore.RXDevice.RenderState.ZBufferWriteEnable = false;
             RXCore.EffectCache["DOF.fx"].SetParam("Brightness", mPlayer.Brightness);
-            int passes1 = RXCore.EffectCache["DOF.fx"].Begin(0);
-            for (int i = 0; i < passes1; i++) {
+            int dofPasses = RXCore.EffectCache["DOF.fx"].Begin(0);
+            for (int i = 0; i < dofPasses; i++) {
                 // Pass 0 blurs the scene into the second target, and pass 1 reads that result and
                 // writes to the back buffer. The effect is assumed to have two passes; any further
                 // pass index falls through the switch and draws nothing.
@@ -154,7 +154,6 @@ namespace Starhunt.GameObjects {
             foreach (Fire f in mFires) {
                 f.Render(mDepthTarget);
             }
-            double _fov = Math.Round(mPlayer.FOV);
             // Text is alpha-blended without writing depth. Both states are reset afterwards so the
             // next frame starts the same way.
             RXCore.RXDevice.RenderState.AlphaBlendEnable = true;
@@ -186,10 +185,6 @@ namespace Starhunt.GameObjects {
                 return;
             }
             string file = (string)Param;
-            System.Globalization.NumberFormatInfo nfi = null;
-            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InstalledUICulture;
-            nfi = (System.Globalization.NumberFormatInfo)ci.NumberFormat.Clone();
-            nfi.NumberDecimalSeparator = ".";
             List<string> RequiredShader = new List<string>();
             XmlDocument document = new XmlDocument();
             // With no resolver, external DTDs and entities in the map are not fetched.
@@ -201,68 +196,66 @@ namespace Starhunt.GameObjects {
             // Each CamPath builds splines for position, target, up and FOV. All of them share the
             // node's "t" attribute, and the finished path is applied at its StartTime.
             foreach (XmlNode node in paths) {
-                XmlAttributeCollection attr = node.Attributes;
                 XmlNode camPos = node.SelectSingleNode("CamPosPath");
                 XmlNodeList pointlist = camPos.SelectNodes("PathPoint");
                 List<RXVector3> positions = new List<RXVector3>();
-                List<float> timesToGo1 = new List<float>();
+                List<float> timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     positions.Add(RXXML.Read3DPosition(n));
-                    timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline3 posSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
+                RXSpline3 posSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(node, "t"));
                 XmlNode camTarget = node.SelectSingleNode("CamTargetPath");
                 pointlist = camTarget.SelectNodes("PathPoint");
                 positions = new List<RXVector3>();
-                timesToGo1 = new List<float>();
+                timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     positions.Add(RXXML.Read3DPosition(n));
-                    timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline3 targeSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
+                RXSpline3 targetSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(node, "t"));
                 XmlNode camUp = node.SelectSingleNode("CamUpPath");
                 pointlist = camUp.SelectNodes("PathPoint");
                 positions = new List<RXVector3>();
-                timesToGo1 = new List<float>();
+                timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     positions.Add(RXXML.Read3DPosition(n));
-                    timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline3 upSpline = new RXSpline3(positions, timesToGo1, RXXML.ReadFloat(node, "t"));
+                RXSpline3 upSpline = new RXSpline3(positions, timesToGo, RXXML.ReadFloat(node, "t"));
                 XmlNode camFOV = node.SelectSingleNode("FOV");
                 pointlist = camFOV.SelectNodes("PathPoint");
                 List<float> fov = new List<float>();
-                timesToGo1 = new List<float>();
+                timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     fov.Add(RXXML.ReadFloat(n, "FOV"));
-                    timesToGo1.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline1 FOVspline = new RXSpline1(fov, timesToGo1, RXXML.ReadFloat(node, "t"));
-                CameraPath path = new CameraPath(RXXML.ReadFloat(node, "StartTime"), RXXML.ReadFloat(node, "EndTime"), posSpline, targeSpline, upSpline, FOVspline);
+                RXSpline1 FOVspline = new RXSpline1(fov, timesToGo, RXXML.ReadFloat(node, "t"));
+                CameraPath path = new CameraPath(RXXML.ReadFloat(node, "StartTime"), RXXML.ReadFloat(node, "EndTime"), posSpline, targetSpline, upSpline, FOVspline);
                 RXAction action = new RXAction(new RXAction.RXActionDelegate(mPlayer.SetCamPath), path, path.StartTime);
                 RXCore.ActionQueue.Add(action);
             }
             XmlNodeList probs = camera.SelectNodes("CamProbs");
             foreach (XmlNode node in probs) {
-                XmlAttributeCollection attr = node.Attributes;
                 XmlNode focus = node.SelectSingleNode("Focus");
                 XmlNodeList pointlist = focus.SelectNodes("PathPoint");
                 List<RXVector2> foci = new List<RXVector2>();
-                List<float> timesToGo2 = new List<float>();
+                List<float> timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     foci.Add(RXXML.ReadFocus(n));
-                    timesToGo2.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline2 focSpline = new RXSpline2(foci, timesToGo2, RXXML.ReadFloat(node, "t"));
+                RXSpline2 focSpline = new RXSpline2(foci, timesToGo, RXXML.ReadFloat(node, "t"));
                 XmlNode brightness = node.SelectSingleNode("Brightness");
                 pointlist = brightness.SelectNodes("PathPoint");
                 List<float> bright = new List<float>();
-                timesToGo2 = new List<float>();
+                timesToGo = new List<float>();
                 foreach (XmlNode n in pointlist) {
                     bright.Add(RXXML.ReadBrightness(n));
-                    timesToGo2.Add(RXXML.ReadFloat(n, "Time"));
+                    timesToGo.Add(RXXML.ReadFloat(n, "Time"));
                 }
-                RXSpline1 brightSpline = new RXSpline1(bright, timesToGo2, RXXML.ReadFloat(node, "t"));
+                RXSpline1 brightSpline = new RXSpline1(bright, timesToGo, RXXML.ReadFloat(node, "t"));
                 CameraProperties camProps = new CameraProperties(RXXML.ReadFloat(node, "StartTime"), RXXML.ReadFloat(node, "EndTime"), focSpline, brightSpline);
                 // Camera properties (focus and brightness) go through the same SetCamPath delegate
                 // as camera paths, and are applied at their own StartTime.
@@ -424,30 +417,30 @@ namespace Starhunt.GameObjects {
             // Shaders are loaded only after every object has been read, because RequiredShader is
             // filled while the meshes load.
             foreach (string shader in RequiredShader) {
-                RXEffect temp = new RXEffect();
-                temp.Load("shader/" + shader);
-                RXCore.EffectCache.Add(shader, temp);
+                RXEffect shaderEffect = new RXEffect();
+                shaderEffect.Load("shader/" + shader);
+                RXCore.EffectCache.Add(shader, shaderEffect);
             }
             // These fixed effects are needed by the shadow, depth, DOF and particle passes,
             // whatever the meshes use.
-            RXEffect temp2 = new RXEffect();
-            temp2.Load("shader/shadow.fx");
-            RXCore.EffectCache.Add("shadow.fx", temp2);
-            temp2 = new RXEffect();
-            temp2.Load("shader/depth.fx");
-            RXCore.EffectCache.Add("depth.fx", temp2);
-            temp2 = new RXEffect();
-            temp2.Load("shader/DOF.fx");
-            RXCore.EffectCache.Add("DOF.fx", temp2);
-            temp2 = new RXEffect();
-            temp2.Load("shader/blur.fx");
-            RXCore.EffectCache.Add("blur.fx", temp2);
-            temp2 = new RXEffect();
-            temp2.Load("shader/particle.fx");
-            RXCore.EffectCache.Add("particle.fx", temp2);
-            temp2 = new RXEffect();
-            temp2.Load("shader/particledepth.fx");
-            RXCore.EffectCache.Add("particledepth.fx", temp2);
+            RXEffect effect = new RXEffect();
+            effect.Load("shader/shadow.fx");
+            RXCore.EffectCache.Add("shadow.fx", effect);
+            effect = new RXEffect();
+            effect.Load("shader/depth.fx");
+            RXCore.EffectCache.Add("depth.fx", effect);
+            effect = new RXEffect();
+            effect.Load("shader/DOF.fx");
+            RXCore.EffectCache.Add("DOF.fx", effect);
+            effect = new RXEffect();
+            effect.Load("shader/blur.fx");
+            RXCore.EffectCache.Add("blur.fx", effect);
+            effect = new RXEffect();
+            effect.Load("shader/particle.fx");
+            RXCore.EffectCache.Add("particle.fx", effect);
+            effect = new RXEffect();
+            effect.Load("shader/particledepth.fx");
+            RXCore.EffectCache.Add("particledepth.fx", effect);
             mFont = new Microsoft.DirectX.Direct3D.Font(
             RXCore.RXDevice,                          // DirectX device
             12,                                       // height
@@ -490,44 +483,44 @@ namespace Starhunt.GameObjects {
             // Text is centred horizontally on the back buffer. It fades in at time 2 and out at
             // time 4, each fade lasting 1.0.
             RXFont font = new RXFont("\"SHOWCASE\"", 45, "Arial", Color.White, new RXVector2((RXCore.BackbufferWidth / 2), 150), DrawTextFormat.Center);
-            RXAction action2 = new RXAction(font.FadeIn, 1.0f, 2);
-            RXCore.ActionQueue.Add(action2);
-            action2 = new RXAction(font.FadeOut, 1.0f, 4);
-            RXCore.ActionQueue.Add(action2);
+            RXAction fontAction = new RXAction(font.FadeIn, 1.0f, 2);
+            RXCore.ActionQueue.Add(fontAction);
+            fontAction = new RXAction(font.FadeOut, 1.0f, 4);
+            RXCore.ActionQueue.Add(fontAction);
             mFonts.Add(font);
             // The closing texts follow each other at two-unit steps, from 80 to 90, so no two of
             // them are on screen together.
             font = new RXFont("a\nLumen\nProduction", 45, "Arial", Color.White, new RXVector2((RXCore.BackbufferWidth / 2), (RXCore.BackbufferHeight / 2)), DrawTextFormat.Center);
-            action2 = new RXAction(font.FadeIn, 1.0f, 80);
-            RXCore.ActionQueue.Add(action2);
-            action2 = new RXAction(font.FadeOut, 1.0f, 82);
-            RXCore.ActionQueue.Add(action2);
+            fontAction = new RXAction(font.FadeIn, 1.0f, 80);
+            RXCore.ActionQueue.Add(fontAction);
+            fontAction = new RXAction(font.FadeOut, 1.0f, 82);
+            RXCore.ActionQueue.Add(fontAction);
             mFonts.Add(font);
             font = new RXFont("Member of\nFlintvale", 45, "Arial", Color.White, new RXVector2((RXCore.BackbufferWidth / 2), (RXCore.BackbufferHeight / 2)), DrawTextFormat.Center);
-            action2 = new RXAction(font.FadeIn, 1.0f, 84);
-            RXCore.ActionQueue.Add(action2);
-            action2 = new RXAction(font.FadeOut, 1.0f, 86);
-            RXCore.ActionQueue.Add(action2);
+            fontAction = new RXAction(font.FadeIn, 1.0f, 84);
+            RXCore.ActionQueue.Add(fontAction);
+            fontAction = new RXAction(font.FadeOut, 1.0f, 86);
+            RXCore.ActionQueue.Add(fontAction);
             mFonts.Add(font);
             font = new RXFont("Thanks to the almighty QRX", 45, "Arial", Color.White, new RXVector2((RXCore.BackbufferWidth / 2), (RXCore.BackbufferHeight / 2)), DrawTextFormat.Center);
-            action2 = new RXAction(font.FadeIn, 1.0f, 88);
-            RXCore.ActionQueue.Add(action2);
-            action2 = new RXAction(font.FadeOut, 1.0f, 90);
-            RXCore.ActionQueue.Add(action2);
+            fontAction = new RXAction(font.FadeIn, 1.0f, 88);
+            RXCore.ActionQueue.Add(fontAction);
+            fontAction = new RXAction(font.FadeOut, 1.0f, 90);
+            RXCore.ActionQueue.Add(fontAction);
             mFonts.Add(font);
             mMp3player = new RXMp3();
             mMp3player.Play("music/GrumpyAcid.mp3");
             mMp3player.SetVolume(1.0f);
             // Music actions are added out of time order. Each action carries its own time, and the
             // fade-in at 45 is listed last.
-            RXAction action3 = new RXAction(mMp3player.FadeOut, 3.0f, 60);
-            RXCore.ActionQueue.Add(action3);
-            action3 = new RXAction(mMp3player.Play, "music/Kill.mp3", 65);
-            RXCore.ActionQueue.Add(action3);
-            action3 = new RXAction(mMp3player.FadeIn, 0.5, 45);
-            RXCore.ActionQueue.Add(action3);
-            action3 = new RXAction(mMp3player.FadeOut, 3.0f, 89);
-            RXCore.ActionQueue.Add(action3);
+            RXAction musicAction = new RXAction(mMp3player.FadeOut, 3.0f, 60);
+            RXCore.ActionQueue.Add(musicAction);
+            musicAction = new RXAction(mMp3player.Play, "music/Kill.mp3", 65);
+            RXCore.ActionQueue.Add(musicAction);
+            musicAction = new RXAction(mMp3player.FadeIn, 0.5, 45);
+            RXCore.ActionQueue.Add(musicAction);
+            musicAction = new RXAction(mMp3player.FadeOut, 3.0f, 89);
+            RXCore.ActionQueue.Add(musicAction);
             // The timer is reset last, so all scheduled times count from the end of loading
             // instead of including load time.
             RXCore.Timer.Reset();
