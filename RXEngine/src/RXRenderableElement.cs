@@ -41,8 +41,6 @@ namespace RXEngine
                 mBBox = new RXAABoundingBox(mMesh.BoundingBox);
                 mBShere = new RXBoundingSphere(mMesh.BoundingSphere);
                 mEffect = mMesh.Effect;
-                mBShere = new RXBoundingSphere(mMesh.BoundingSphere);
-                mBBox = new RXAABoundingBox(mMesh.BoundingBox);
                 mUpdateNeeded = true;
             }
         }
