@@ -340,7 +340,7 @@ namespace NodeVis
             Node searchNode = null;
             foreach (Node n in mNodes.Values)
             {
-                RXVector2 pos = new RXVector2(n.RectPosition.X, n.RectPosition.Y);
+                RXVector2 pos = new RXVector2(n.RectPosition);
                 RXVector2 delta = vPointXY - pos;
                 // Hit radius is half the node's target size. The first node hit in dictionary
                 // order wins.
@@ -383,7 +383,7 @@ namespace NodeVis
             Node searchNode = null;
             foreach (Node n in mNodes.Values)
             {
-                RXVector2 pos = new RXVector2(n.RectPosition.X, n.RectPosition.Y);
+                RXVector2 pos = new RXVector2(n.RectPosition);
                 RXVector2 delta = vPointXY - pos;
                 if (delta.Length < n.Size / 2)
                 {

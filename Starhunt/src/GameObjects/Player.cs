@@ -169,8 +169,8 @@ namespace Starhunt.GameObjects
         {
             RXCore.Camera.SetCamView(mCamPos, mTarget, mUpVec);
 
-            // Degrees to radians: RtG is 180/pi degrees per radian, so 45° gives about 0.785.
-            float FOVRad = mFOV / RXMath.RtG;
+            // Degrees to radians: 45° gives about 0.785.
+            float FOVRad = RXMath.GradToRad(mFOV);
             // Aspect ratio from the back buffer, e.g. 800x600 gives 1.333.
             float aspectRatio = (float)RXCore.RXDevice.PresentationParameters.BackBufferWidth / (float)RXCore.RXDevice.PresentationParameters.BackBufferHeight;
             RXCore.Camera.Projection = RXMatrix.PerspectiveFOVLH(FOVRad, aspectRatio, mNear, mFar);
